@@ -1,0 +1,296 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Web;
+using System.Web.Security;
+using System.Web.UI;
+using System.Web.UI.HtmlControls;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using BusinessLogicLayer;
+using System.Data.SqlClient;
+
+public partial class management_frm_MCXClosingRates : System.Web.UI.Page
+{
+    #region "private"
+    public string[] InputName = new string[20];
+    public string[] InputType = new string[20];
+    public string[] InputValue = new string[20];
+    public string[] InputName1 = new string[20];
+    public string[] InputType1 = new string[20];
+    public string[] InputValue1 = new string[20];
+    private System.IO.FileInfo FIICXCSV;
+    DataTable dt1 = new DataTable();
+    private string FilePath = "";
+    private String TmpDate = string.Empty;
+    private string FileName = string.Empty;
+    private Converter oconverter = new Converter();
+    private DBEngine oDBEngine = new DBEngine(string.Empty);
+    private static string path;
+    private static string path1;
+    private static string s;
+    private static String time;
+    private static String cannotParse;
+    #endregion
+
+    #region Protected Data Member
+    protected void Page_PreInit(object sender, EventArgs e)
+    {
+        if (!IsPostBack)
+        {
+            string str = HttpContext.Current.Request.Url.ToString();
+            oDBEngine.Call_CheckPageaccessebility(str);
+        }
+    }
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (System.Web.HttpContext.Current.Session["userid"] == null)
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+        }
+        this.Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>height();</script>");
+        if (!IsPostBack)
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "pageload", "<script>PageLoad();</script>");
+
+            if (System.Web.HttpContext.Current.Session["usersegid"] == null || System.Web.HttpContext.Current.Session["LastCompany"].ToString().Trim() == "")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>parent.URL();</script>");
+
+            }
+        }
+    }
+    protected void BtnSave_Click(object sender, EventArgs e)
+    {
+        try
+        {
+            string DestFilePath = "";
+            if(cmbTrade.Value=="1")
+            {
+                if (MarketStatsSelectFile.FileContent.Length != 0)
+                {
+                    path = string.Empty;
+                    path1 = string.Empty;
+                    FileName = string.Empty;
+                    s = String.Empty;
+                    time = String.Empty;
+                    cannotParse = String.Empty;
+                    TransctionDescription td = new TransctionDescription();
+
+                    FilePath =  System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
+                    FileName = System.IO.Path.GetFileName(FilePath);
+                    DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+
+                    MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
+                    System.IO.FileInfo securitytxt = new System.IO.FileInfo(DestFilePath);
+                    path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                    FIICXCSV = new System.IO.FileInfo(DestFilePath);
+                    System.IO.File.Copy(DestFilePath, path, true);
+
+                    ClearArray();
+                    DBEngine myDB = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                    #region DBParameters
+
+                    InputName[0] = "FilePath";
+                    InputName[1] = "ModifyUser";
+
+                    InputType[0] = "V";
+                    InputType[1] = "I";
+                    
+                    InputValue[0] = path.ToString().Trim();
+                    InputValue[1] = Session["userid"].ToString();
+                    
+                    #endregion
+
+                    SQLProcedures.SelectProcedureArr("[Import_BSECDXClosingRate]", InputName, InputType, InputValue);
+                    if (System.IO.File.Exists(DestFilePath))
+                    {
+                        System.IO.File.Delete(DestFilePath);
+                    }
+                    if (System.IO.File.Exists(path))
+                    {
+                        System.IO.File.Delete(path);
+                    }
+                    
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+                }
+                else
+                {
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+                }
+            }
+            else if (cmbTrade.Value == "2")
+            {
+                if (MarketStatsSelectFile.FileContent.Length != 0)
+                {
+                    path = string.Empty;
+                    path1 = string.Empty;
+                    FileName = string.Empty;
+                    s = String.Empty;
+                    time = String.Empty;
+                    cannotParse = String.Empty;
+                    TransctionDescription td = new TransctionDescription();
+
+                    FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
+                    FileName = System.IO.Path.GetFileName(FilePath);
+                    DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+
+                    MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
+                    System.IO.FileInfo securitytxt = new System.IO.FileInfo(DestFilePath);
+                    path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                    FIICXCSV = new System.IO.FileInfo(DestFilePath);
+                    System.IO.File.Copy(DestFilePath, path, true);
+
+                    ClearArray();
+                    DBEngine myDB = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                    #region DBParameters
+
+                    InputName[0] = "FilePath";
+                    InputName[1] = "ModifyUser";
+
+                    InputType[0] = "V";
+                    InputType[1] = "I";
+
+                    InputValue[0] = path.ToString().Trim();
+                    InputValue[1] = Session["userid"].ToString();
+
+                    #endregion
+
+                    SQLProcedures.SelectProcedureArr("[Import_BSECDXClosingRate2]", InputName, InputType, InputValue);
+                    if (System.IO.File.Exists(DestFilePath))
+                    {
+                        System.IO.File.Delete(DestFilePath);
+                    }
+                    if (System.IO.File.Exists(path))
+                    {
+                        System.IO.File.Delete(path);
+                    }
+
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+                }
+                else
+                {
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+                }
+            }
+            else if (cmbTrade.Value == "3")
+            {
+                if (MarketStatsSelectFile.FileContent.Length != 0)
+                {
+                    path = string.Empty;
+                    path1 = string.Empty;
+                    FileName = string.Empty;
+                    s = String.Empty;
+                    time = String.Empty;
+                    cannotParse = String.Empty;
+                    TransctionDescription td = new TransctionDescription();
+
+                    FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
+                    FileName = System.IO.Path.GetFileName(FilePath);
+                    DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+
+                    MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
+                    System.IO.FileInfo securitytxt = new System.IO.FileInfo(DestFilePath);
+                    path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                    FIICXCSV = new System.IO.FileInfo(DestFilePath);
+                    System.IO.File.Copy(DestFilePath, path, true);
+
+                    ClearArray();
+                    DBEngine myDB = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                    #region DBParameters
+
+                    InputName[0] = "FilePath";
+                    InputName[1] = "ModifyUser";
+
+                    InputType[0] = "V";
+                    InputType[1] = "I";
+
+                    InputValue[0] = path.ToString().Trim();
+                    InputValue[1] = Session["userid"].ToString();
+
+                    #endregion
+
+                    SQLProcedures.SelectProcedureArr("[Import_BSECDXClosingRate3]", InputName, InputType, InputValue);
+                    if (System.IO.File.Exists(DestFilePath))
+                    {
+                        System.IO.File.Delete(DestFilePath);
+                    }
+                    if (System.IO.File.Exists(path))
+                    {
+                        System.IO.File.Delete(path);
+                    }
+
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+                }
+                else
+                {
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+                }
+            }
+            else if (cmbTrade.Value == "4")
+            {
+                if (MarketStatsSelectFile.FileContent.Length != 0)
+                {
+                    path = string.Empty;
+                    path1 = string.Empty;
+                    FileName = string.Empty;
+                    s = String.Empty;
+                    time = String.Empty;
+                    cannotParse = String.Empty;
+                    TransctionDescription td = new TransctionDescription();
+
+                    FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
+                    FileName = System.IO.Path.GetFileName(FilePath);
+                    DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+
+                    MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
+                    System.IO.FileInfo securitytxt = new System.IO.FileInfo(DestFilePath);
+                    path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                    FIICXCSV = new System.IO.FileInfo(DestFilePath);
+                    System.IO.File.Copy(DestFilePath, path, true);
+
+                    ClearArray();
+                    DBEngine myDB = new DBEngine(System.Configuration.ConfigurationSettings.AppSettings["DBConnectionDefault"]);
+                    #region DBParameters
+
+                    InputName[0] = "FilePath";
+                    InputName[1] = "Module";
+
+                    InputType[0] = "V";
+                    InputType[1] = "V";
+
+                    InputValue[0] = path.ToString().Trim();
+                    InputValue[1] = "";
+
+                    #endregion
+
+                    SQLProcedures.SelectProcedureArr("[Import_BSEINDEXCLOSE]", InputName, InputType, InputValue);
+                    if (System.IO.File.Exists(DestFilePath))
+                    {
+                        System.IO.File.Delete(DestFilePath);
+                    }
+                    if (System.IO.File.Exists(path))
+                    {
+                        System.IO.File.Delete(path);
+                    }
+
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
+                }
+                else
+                {
+                    this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
+                }
+            }
+        }
+        catch (Exception ex)
+        {
+        }
+    }
+    public void ClearArray()
+    {
+        System.Array.Clear(InputName, 0, InputName.Length - 1);
+        System.Array.Clear(InputType, 0, InputType.Length - 1);
+        System.Array.Clear(InputValue, 0, InputValue.Length - 1);
+    }
+    #endregion
+}

@@ -1,0 +1,67 @@
+using System;
+using System.Configuration;
+using System.Data;
+using System.Data.SqlClient;
+using System.Web;
+using System.Web.UI;
+using System.Configuration;
+using System.Data;
+using System.Web.UI;
+using System.Web.UI.WebControls;
+using System.Web.UI.WebControls.WebParts;
+using System.Data.SqlClient;
+using System.Web.UI.HtmlControls;
+using DevExpress.Web.ASPxEditors;
+using DevExpress.Web.ASPxGridView;
+
+public partial class management_frm_MissingImportDate_Cdsl : System.Web.UI.Page
+{
+  
+    protected void Page_Load(object sender, EventArgs e)
+    {
+        if (HttpContext.Current.Session["userid"] == null)
+        {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
+        }
+        if (!IsPostBack)
+        {
+            tabdata.Visible = false;
+            DateTime dt;
+            dt = System.DateTime.Today;
+            DateTime firstDate;
+            firstDate = System.Convert.ToDateTime(dt.Month + "/01/" + dt.Year + " 12:00:00 AM");
+            dtexec.Value = firstDate;
+            dtexecTo.Value = dt;
+        }
+        ClientScript.RegisterStartupScript(this.GetType(), "HeightCalling", "<script language='Javascript'>height();</script>");
+    }
+
+    protected void BindGrid()
+  {
+        tabdata.Visible = true;
+        DataSet ds = new DataSet();
+        using (SqlConnection conn = new SqlConnection(ConfigurationSettings.AppSettings["DBConnectionDefault"]))
+        {
+            using (SqlDataAdapter sda = new SqlDataAdapter("Fetch_MissingImportDates_Cdsl", conn))
+            {
+                sda.SelectCommand.CommandType = CommandType.StoredProcedure;
+                sda.SelectCommand.CommandTimeout = 600;
+                sda.SelectCommand.Parameters.AddWithValue("@startDate", Convert.ToString(dtexec.Value).Split(' ')[0]);
+                sda.SelectCommand.Parameters.AddWithValue("@endDate", Convert.ToString(dtexecTo.Value).Split(' ')[0]);
+                sda.Fill(ds);
+                gridMissingDateTransaction.DataSource = ds.Tables[0];
+                gridMissingDateTransaction.DataBind();
+                gridMissingDateHolding.DataSource = ds.Tables[1];
+                gridMissingDateHolding.DataBind();
+                gridMissingDateDpPrice.DataSource = ds.Tables[2];
+                gridMissingDateDpPrice.DataBind();
+            }
+
+        }
+    }
+    
+    protected void Button1_Click(object sender, EventArgs e)
+    {
+        BindGrid();
+    }
+}
