@@ -16,7 +16,7 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
     DBEngine oDBEngine = new DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
     DataSet ds = new DataSet();
     ExcelFile objExcel = new ExcelFile();
-    Converter oconverter = new Converter();
+    Converter.Converter oconverter = new Converter.Converter();
     public string[] InputName = new string[20];
     public string[] InputType = new string[20];
     public string[] InputValue = new string[20];

@@ -19,7 +19,7 @@ using DevExpress.Web.ASPxGridView.Export;
 public partial class management_PoolToPoolTransfer : System.Web.UI.Page
 {
     DataSet ds = new DataSet();
-    Converter oconverter = new Converter();
+    Converter.Converter oconverter = new Converter.Converter();
     DBEngine oDBEngine = new DBEngine(ConfigurationManager.AppSettings["DBConnectionDefault"]);
     #region  Page Load Event "
 

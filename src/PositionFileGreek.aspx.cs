@@ -11,7 +11,7 @@ using System.Data.SqlClient;
 using System.IO;
 public partial class Reports_PositionFileGreek : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {
-    Converter oconverter = new Converter();
+    Converter.Converter oconverter = new Converter.Converter();
     DBEngine oDBEngine = new DBEngine(System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]);
     DataSet ds = new DataSet();
     string path;

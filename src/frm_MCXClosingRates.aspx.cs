@@ -24,7 +24,7 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
     private string FilePath = "";
     private String TmpDate = string.Empty;
     private string FileName = string.Empty;
-    private Converter oconverter = new Converter();
+    private Converter.Converter oconverter = new Converter.Converter();
     private DBEngine oDBEngine = new DBEngine(string.Empty);
     private static string path;
     private static string path1;
