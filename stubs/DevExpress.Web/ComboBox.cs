@@ -170,7 +170,7 @@ namespace DevExpress.Web.ASPxEditors
             writer.RenderBeginTag(HtmlTextWriterTag.Select);
             int selected = SelectedIndex;
             if (selected < 0)
-                RenderOption(writer, Convert.ToString(ViewState["Value"], CultureInfo.InvariantCulture) ?? (string)ViewState["Text"] ?? "", Text, true);
+                RenderOption(writer, ViewState["Value"] != null ? Convert.ToString(ViewState["Value"], CultureInfo.InvariantCulture) : Text, Text, true);
             for (int i = 0; i < items.Count; i++)
                 RenderOption(writer, Convert.ToString(items[i].Value, CultureInfo.InvariantCulture), items[i].Text, i == selected);
             writer.RenderEndTag();

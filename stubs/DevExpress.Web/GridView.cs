@@ -186,12 +186,12 @@ namespace DevExpress.Web.ASPxGridView
 
         string KeyOf(DataRowView row)
         {
-            return Convert.ToString(row[KeyFieldName], CultureInfo.InvariantCulture);
+            return row.Row.Table.Columns.Contains(KeyFieldName) ? Convert.ToString(row[KeyFieldName], CultureInfo.InvariantCulture) : "";
         }
 
         DataRowView FindRow(string key)
         {
-            if (Rows == null || !Rows.Columns.Contains(KeyFieldName))
+            if (Rows == null)
                 return null;
             foreach (DataRowView row in new DataView(Rows))
             {
@@ -204,7 +204,7 @@ namespace DevExpress.Web.ASPxGridView
         OrderedDictionary KeysOf(string key, DataRowView row)
         {
             OrderedDictionary keys = new OrderedDictionary();
-            keys[KeyFieldName] = row != null ? row[KeyFieldName] : key;
+            keys[KeyFieldName] = row != null && row.Row.Table.Columns.Contains(KeyFieldName) ? row[KeyFieldName] : key;
             return keys;
         }
 
@@ -447,7 +447,7 @@ namespace DevExpress.Web.ASPxGridView
             {
                 foreach (DataRowView row in rows)
                 {
-                    string key = KeyFieldName.Length > 0 ? KeyOf(row) : "";
+                    string key = KeyOf(row);
                     if (IsEditing && key == EditKey)
                     {
                         RenderEditForm(writer, span);
