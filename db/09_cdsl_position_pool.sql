@@ -140,7 +140,8 @@ create table Trans_DematTransactions (
 
 -- Delivery processing; Type PP (pool to pool): the holdings of the pool account Scrip (its ~-joined ID) at the
 -- settlement Client (number and type), by client and product, with the quantity gone out, the stock (in less out) and
--- the quantity to transfer (the stock), and the product of the same ISIN in the segment of the target settlement GrpId.
+-- the quantity to transfer (the stock), and the product of the same ISIN in the segment of the target settlement GrpId
+-- (of the year Finyear). The other parameters are not needed for PP.
 create function Report_DeliveryProcessing(Finyear varchar, CompanyID varchar, SegmentID varchar, PayoutDate varchar,
     Client varchar, Scrip varchar, GrpId varchar, GrpType varchar, branchhiearchy varchar, Type varchar, ReleaseAcDetails varchar)
 returns table (ClientID varchar, ClientName text, SourceProductID int, ProductName varchar, ISIN varchar, TargetProductID int,
@@ -148,11 +149,9 @@ returns table (ClientID varchar, ClientName text, SourceProductID int, ProductNa
     with m as (
         select DT_ClientID c, DT_ProductID p, DT_ISIN i, DT_Quantity q, 0 o from Trans_DematTransactions
             where DT_OwnAcT = split_part(Scrip, '~', 1)::int and DT_SettNoT || DT_SettTypeT = Client
-                and DT_CompanyID = CompanyID and DT_FinYear = Finyear
         union all
         select DT_ClientID, DT_ProductID, DT_ISIN, -DT_Quantity, DT_Quantity from Trans_DematTransactions
-            where DT_OwnAcS = split_part(Scrip, '~', 1)::int and DT_SettNoS || DT_SettTypeS = Client
-                and DT_CompanyID = CompanyID and DT_FinYear = Finyear)
+            where DT_OwnAcS = split_part(Scrip, '~', 1)::int and DT_SettNoS || DT_SettTypeS = Client)
     select m.c, max(cnt_firstName || ' ' || cnt_lastName), m.p, max(Products_ShortName), m.i,
         coalesce((select Products_ID from Master_Products where Products_ISIN = m.i and Products_ExchangeSegmentID =
             (select settlements_exchangesegmentid from Master_Settlements

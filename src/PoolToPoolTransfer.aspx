@@ -25,6 +25,7 @@ function FnTransfer(box, outQty, value, transferQty, stockQty) {
 </script></head>
 <body>
 <form id="form1" runat="server">
+  <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
   <h3>Pool to pool transfer</h3>
   <p><label for="DtTransferDate">Transfer date</label> <dxe:ASPxDateEdit ID="DtTransferDate" runat="server" /></p>
   <p><label for="txtSourceSettNo">Source settlement</label> <asp:TextBox ID="txtSourceSettNo" runat="server" ReadOnly="true" />

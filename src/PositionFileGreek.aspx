@@ -20,6 +20,7 @@ function Display() { alert('The position file is made.'); }
 </script></head>
 <body>
 <form id="form1" runat="server">
+  <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
   <h3>FO position file</h3>
   <p><label for="dtDate">Date</label> <dxe:ASPxDateEdit ID="dtDate" runat="server" /></p>
   <p><label for="ddlGroup">Clients by</label>
@@ -28,13 +29,16 @@ function Display() { alert('The position file is made.'); }
     <asp:Button ID="btnhide" runat="server" Text="Group types" OnClick="btnhide_Click" style="display:none" /></p>
   <p><label for="ddlgrouptype">Group type</label> <asp:DropDownList ID="ddlgrouptype" runat="server" />
     <asp:RadioButton ID="rdddlgrouptypeAll" runat="server" GroupName="GroupKind" Checked="true" Text="All groups of the type" />
-    <asp:RadioButton ID="rdddlgrouptypeSelected" runat="server" GroupName="GroupKind" Text="Chosen groups:" />
+    <asp:RadioButton ID="rdddlgrouptypeSelected" runat="server" GroupName="GroupKind" Text="Chosen groups" />
+    <label for="lstGroup">Groups</label>
     <asp:ListBox ID="lstGroup" runat="server" SelectionMode="Multiple" DataSourceID="dsGroup" DataTextField="name" DataValueField="gpm_id" onchange="Choose('Group', this)" /></p>
   <p><asp:RadioButton ID="rdbranchAll" runat="server" GroupName="BranchKind" Checked="true" Text="All my branches" />
-    <asp:RadioButton ID="rdbranchSelected" runat="server" GroupName="BranchKind" Text="Chosen branches:" />
+    <asp:RadioButton ID="rdbranchSelected" runat="server" GroupName="BranchKind" Text="Chosen branches" />
+    <label for="lstBranch">Branches</label>
     <asp:ListBox ID="lstBranch" runat="server" SelectionMode="Multiple" DataSourceID="dsBranch" DataTextField="branch_description" DataValueField="branch_id" onchange="Choose('Branch', this)" /></p>
   <p><asp:RadioButton ID="rdbClientALL" runat="server" GroupName="ClientKind" Checked="true" Text="All clients of these" />
-    <asp:RadioButton ID="rdbClientSelected" runat="server" GroupName="ClientKind" Text="Chosen clients:" />
+    <asp:RadioButton ID="rdbClientSelected" runat="server" GroupName="ClientKind" Text="Chosen clients" />
+    <label for="lstClient">Clients</label>
     <asp:ListBox ID="lstClient" runat="server" SelectionMode="Multiple" DataSourceID="dsClient" DataTextField="name" DataValueField="cnt_internalId" onchange="Choose('Clients', this)" /></p>
   <asp:HiddenField ID="HiddenField_Group" runat="server" /><asp:HiddenField ID="HiddenField_Branch" runat="server" /><asp:HiddenField ID="HiddenField_Client" runat="server" />
   <asp:Button ID="btnGenerate" runat="server" Text="Generate" OnClick="btnGenerate_Click" />
