@@ -474,8 +474,8 @@ namespace DevExpress.Web.ASPxGridView
             }
             if (rows == null || rows.Count == 0)
             {
-                writer.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(span, 1).ToString(CultureInfo.InvariantCulture));
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+                writer.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(span, 1).ToString(CultureInfo.InvariantCulture));
                 writer.RenderBeginTag(HtmlTextWriterTag.Td);
                 writer.Write("No data to display");
                 writer.RenderEndTag();
