@@ -115,6 +115,12 @@ namespace DevExpress.Web.ASPxEditors
             get { int index = SelectedIndex; return index < 0 ? null : items[index]; }
         }
 
+        /// <summary>A change of the data source's command or parameters leaves the items as they are until DataBind:
+        /// a DevExpress callback renders only the combo called, so two combos on one source keep their own items.</summary>
+        protected override void OnDataSourceViewChanged(object sender, EventArgs e)
+        {
+        }
+
         protected override void PerformDataBinding(IEnumerable data)
         {
             base.PerformDataBinding(data);
