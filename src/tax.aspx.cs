@@ -422,7 +422,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
                 "ServTax_KKC=" + kisanbharat + "";
            
 
-            oDBEngine.InsertDataFromAnotherTable("Config_ServTax_Log(ServTax_ID, ServTax_CompanyID, ServTax_ExchangeSegmentID, ServTax_ChargeGroupID, ServTax_DateFrom, ServTax_DateTo, ServTax_Rate, ServTax_EduCess, ServTax_HgrEduCess, ServTax_ChargeTo,ServTax_GnAcCodeRealised,ServTax_SbAcCodeRealised,ServTax_GnAcCodeUnRealised,ServTax_SbAcCodeUnRealised,ServTax_CreateUser,ServTax_CreateDateTime,ServTax_ModifyUser,ServTax_ModifyDateTime,ServTax_status,ServTax_SBC)", "Config_ServTax",
+            oDBEngine.InsertDataFromAnotherTable("Config_ServTax_Log(ServTax_ID, ServTax_CompanyID, ServTax_ExchangeSegmentID, ServTax_ChargeGroupID, ServTax_DateFrom, ServTax_DateTo, ServTax_Rate, ServTax_EduCess, ServTax_HgrEduCess, ServTax_ChargeTo,ServTax_GnAcCodeRealised,ServTax_SbAcCodeRealised,ServTax_GnAcCodeUnRealised,ServTax_SbAcCodeUnRealised,ServTax_CreateUser,ServTax_CreateDateTime,ServTax_ModifyUser,ServTax_ModifyDateTime,ServTax_status,ServTax_SBC,ServTax_KKC)", "Config_ServTax",
                                                  "ServTax_ID, ServTax_CompanyID, ServTax_ExchangeSegmentID, ServTax_ChargeGroupID, ServTax_DateFrom, ServTax_DateTo, ServTax_Rate, ServTax_EduCess, ServTax_HgrEduCess, ServTax_ChargeTo,ServTax_GnAcCodeRealised,"
                                                  +
                                                  "ServTax_SbAcCodeRealised,ServTax_GnAcCodeUnRealised,ServTax_SbAcCodeUnRealised,ServTax_CreateUser,ServTax_CreateDateTime,ServTax_ModifyUser,ServTax_ModifyDateTime,'U',ServTax_SBC,ServTax_KKC", " ServTax_ID='" +
