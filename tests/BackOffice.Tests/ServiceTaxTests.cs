@@ -17,7 +17,7 @@ public class ServiceTaxTests
         "insert into Config_ServTax (ServTax_CompanyID, ServTax_ExchangeSegmentID, ServTax_ChargeGroupID, ServTax_DateFrom, ServTax_Rate, "
         + "ServTax_EduCess, ServTax_HgrEduCess, ServTax_ChargeTo, ServTax_GnAcCodeRealised, ServTax_SbAcCodeRealised, ServTax_GnAcCodeUnRealised, "
         + "ServTax_SbAcCodeUnRealised, ServTax_CreateUser, ServTax_SBC, ServTax_KKC) values ('COR0000001', '1', $2, $1, 12, 2, 1, '2', "
-        + "'SYSTM00002', $3, 'SYSTM00001', '', 1, 0.5, 0.25) returning ServTax_ID", date, group, subAccount);
+        + "'SYSTM00002', $3, 'SYSTM00001', '0', 1, 0.5, 0.25) returning ServTax_ID", date, group, subAccount);
 
     static Dictionary<string, string> Form(string date, string group) => new()
     {
@@ -63,11 +63,13 @@ public class ServiceTaxTests
         Assert.Equal("Retail[CG01]", form.Find("txtGroup").GetAttribute("value"));
         Assert.Equal("STR02", form.Find("ddlrsubacc").QuerySelector("option[selected]").GetAttribute("value"));
         Assert.Contains("<script>displaysubclient();</script>", form.Body);
+        Assert.Contains("<script>displaytaxnot();</script>", form.Body);
         Assert.Contains("winclose();", b.Post(new() { ["txttaxrate"] = "18" }, button: "Button1").Body);
         var log = Assert.Single(Db.Rows("select * from Config_ServTax_Log where ServTax_ID = $1", id));
         Assert.Equal((12m, 0.25m, "U"), ((decimal)log["servtax_rate"], (decimal)log["servtax_kkc"], (string)log["servtax_status"]));
         var row = Db.Rows("select * from Config_ServTax where ServTax_ID = $1", id)[0];
-        Assert.Equal((18m, "STR02", "1"), ((decimal)row["servtax_rate"], (string)row["servtax_sbaccoderealised"], (string)row["servtax_modifyuser"]));
+        Assert.Equal((18m, "STR02", "", "1"), ((decimal)row["servtax_rate"], (string)row["servtax_sbaccoderealised"],
+            (string)row["servtax_sbaccodeunrealised"], (string)row["servtax_modifyuser"]));
     }
 
     [Theory]
@@ -88,20 +90,20 @@ public class ServiceTaxTests
     [Theory]
     [InlineData("management_vat", "AccRel~SYSTM00001", "AccRel~N")]
     [InlineData("management_vat", "AccUnRel~SYSTM00003", "AccUnRel~Y")]
+    [InlineData("management_vat", "AccUnRel~SYSTM00001", "AccUnRel~N")]
     [InlineData("management_vat", "AccRel~NOSUCH", "")]
-    [InlineData("management_vat", "Segment~COR0000001", "Segment~Y")]
+    [InlineData("tax", "AccRel~SYSTM00001", "AccRel~N")]
+    [InlineData("tax", "AccUnRel~SYSTM00003", "AccUnRel~Y")]
     [InlineData("tax", "AccUnRel~SYSTM00001", "AccUnRel~N")]
-    [InlineData("tax", "AccRel~SYSTM00003", "AccRel~Y")]
     [InlineData("tax", "AccUnRel~NOSUCH", "")]
-    [InlineData("tax", "Segment~COR0000009", "Segment~N")]
-    public void CallbacksAnswerWhetherAccountKeepsSubAccountsAndCompanyHasSegments(string page, string arg, string answer)
+    public void AccountCallbacksAnswerWhetherTheAccountKeepsSubAccounts(string page, string arg, string answer)
     {
         using var b = new Browser();
         b.SignIn();
         Assert.Equal(answer, Callback(b, page, arg));
     }
 
-    // Users of other segments: DP ids for segments 9 and 10; the charge group locked for segment 3.
+    // Whether the company has exchange segments, or DP ids for segments 9 and 10; the charge group locked for segment 3.
     [Theory]
     [InlineData("management_vat", 3, "COR0000001", "Segment~Y")]
     [InlineData("tax", 3, "COR0000009", "Segment~N")]
