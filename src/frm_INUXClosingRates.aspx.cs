@@ -73,7 +73,7 @@ public partial class management_frm_INUXClosingRates : System.Web.UI.Page
                     {
                         string DateExt = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
                         string LogFilepath = "../ExportFiles/ServerDebugging/Import_EDF_Trades" + DateExt + ".txt";
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(spParameters, "Import_EDF_Trades"), LogFilepath,false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(spParameters, "Import_INUXClosingRates"), LogFilepath,false);
                     }
                     if (dsStoredProcedure.Tables.Count > 0)
                     {

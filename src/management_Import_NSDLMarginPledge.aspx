@@ -1,0 +1,23 @@
+<%@ Page Language="C#" AutoEventWireup="true" CodeBehind="management_Import_NSDLMarginPledge.aspx.cs" Inherits="management_Import_NSDLMarginPledge" %>
+<!DOCTYPE html>
+<html>
+<head runat="server">
+  <title>Import NSDL margin pledge instructions</title>
+  <script src="../js/common.js"></script>
+  <script>
+    function HideShowGrid(show) { document.getElementById('divMissing').style.display = show == '1' ? '' : 'none'; }
+  </script>
+</head>
+<body>
+<form id="form1" runat="server">
+  <h1>Import NSDL margin pledge instructions</h1>
+  <p><asp:Label runat="server" AssociatedControlID="OFDSelectFile" Text="Instruction file" />
+    <asp:FileUpload ID="OFDSelectFile" runat="server" />
+    <asp:Button ID="BtnSave" runat="server" Text="Import" OnClick="BtnSave_Click" /></p>
+  <div id="divMissing" style="display:none">
+    <p>Products not in the masters</p>
+    <asp:GridView ID="GvMissingProducts" runat="server" />
+  </div>
+</form>
+</body>
+</html>
