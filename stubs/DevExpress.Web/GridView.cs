@@ -111,6 +111,16 @@ namespace DevExpress.Web.ASPxGridView
             return editForm == null ? null : editForm.FindControl(id);
         }
 
+        /// <summary>A SqlDataSource with no SelectCommand yet gives no rows (Mono's would throw), as the pages expect.</summary>
+        protected override void PerformSelect()
+        {
+            SqlDataSource source = DataSourceID.Length > 0 ? GetDataSource() as SqlDataSource : null;
+            if (source != null && source.SelectCommand.Length == 0)
+                PerformDataBinding(null);
+            else
+                base.PerformSelect();
+        }
+
         protected override void PerformDataBinding(IEnumerable data)
         {
             base.PerformDataBinding(data);
