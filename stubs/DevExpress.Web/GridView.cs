@@ -196,12 +196,12 @@ namespace DevExpress.Web.ASPxGridView
 
         string KeyOf(DataRowView row)
         {
-            return Convert.ToString(row[KeyFieldName], CultureInfo.InvariantCulture);
+            return row.Row.Table.Columns.Contains(KeyFieldName) ? Convert.ToString(row[KeyFieldName], CultureInfo.InvariantCulture) : "";
         }
 
         DataRowView FindRow(string key)
         {
-            if (Rows == null || !Rows.Columns.Contains(KeyFieldName))
+            if (Rows == null)
                 return null;
             foreach (DataRowView row in new DataView(Rows))
             {
@@ -214,7 +214,7 @@ namespace DevExpress.Web.ASPxGridView
         OrderedDictionary KeysOf(string key, DataRowView row)
         {
             OrderedDictionary keys = new OrderedDictionary();
-            keys[KeyFieldName] = row != null ? row[KeyFieldName] : key;
+            keys[KeyFieldName] = row != null && row.Row.Table.Columns.Contains(KeyFieldName) ? row[KeyFieldName] : key;
             return keys;
         }
 
@@ -457,7 +457,7 @@ namespace DevExpress.Web.ASPxGridView
             {
                 foreach (DataRowView row in rows)
                 {
-                    string key = KeyFieldName.Length > 0 ? KeyOf(row) : "";
+                    string key = KeyOf(row);
                     if (IsEditing && key == EditKey)
                     {
                         RenderEditForm(writer, span);
@@ -484,8 +484,8 @@ namespace DevExpress.Web.ASPxGridView
             }
             if (rows == null || rows.Count == 0)
             {
-                writer.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(span, 1).ToString(CultureInfo.InvariantCulture));
                 writer.RenderBeginTag(HtmlTextWriterTag.Tr);
+                writer.AddAttribute(HtmlTextWriterAttribute.Colspan, Math.Max(span, 1).ToString(CultureInfo.InvariantCulture));
                 writer.RenderBeginTag(HtmlTextWriterTag.Td);
                 writer.Write("No data to display");
                 writer.RenderEndTag();
