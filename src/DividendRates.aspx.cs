@@ -113,7 +113,7 @@ public partial class Management_DividendRates : System.Web.UI.Page
                 SqlText(txtasset_hidden.Text.Split('~')[0]) + @"','" +
                 SqlText(txtRate.Text) + @"','" +
                 oDBEngine.GetDate() + @"','" +
-                SqlText(Convert.ToString(Session["UserId"])) + @"',''");
+                SqlText(Convert.ToString(Session["UserId"])) + @"'");
 
         
     }
