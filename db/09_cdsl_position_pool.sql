@@ -92,11 +92,6 @@ create table Master_DpAccounts (
     DPAccounts_IsClosed varchar(1)        -- C: closed
 );
 
--- T-SQL's isnull, for given SQL that reaches PostgreSQL as a value (Fetch_AccountName's criteria).
-create or replace function isnull(value anyelement, otherwise anyelement) returns anyelement language sql immutable as $$
-    select coalesce(value, otherwise)
-$$;
-
 -- The DP accounts that Criteria (a where clause the page gives) picks: ShortName, and ID as
 -- account id~DP id~client id~account type~CM BP id~exchange segment.
 create function Fetch_AccountName(Criteria text) returns table (ShortName varchar, ID text) language plpgsql as $$
