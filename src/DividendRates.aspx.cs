@@ -35,7 +35,7 @@ public partial class Management_DividendRates : System.Web.UI.Page
         txtRate.Text = Convert.ToString(dt.Rows[0]["DividendRates_Rate"]);
     }
 
-    protected void Page_preinit(object sender, EventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
         string[] CallerName;
         string[] strArray = { "null" };

@@ -30,7 +30,7 @@ public partial class management_FXCPRatePopup : System.Web.UI.Page
         txtFXPLRate.Text = dtbl.Rows[0]["FxPremium_LossRate"].ToString();
     }
 
-    protected void Page_preinit(object sender, EventArgs e)
+    protected void Page_PreInit(object sender, EventArgs e)
     {
         String[] reqString;
         String[] sReq = { "null" };

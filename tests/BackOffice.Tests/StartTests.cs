@@ -26,14 +26,15 @@ public class StartTests
         Assert.NotNull(page.Find("btnSignIn"));
     }
 
-    [Fact]
-    public void PageNotGrantedToTheUsersGroupIsTurnedAway()
+    [Theory]
+    [InlineData("frmPL_SharingSlab.aspx", "")]
+    [InlineData("FXCPRatePopup.aspx", "?id=Add")]
+    public void PageNotGrantedToTheUsersGroupIsTurnedAway(string page, string query)
     {
         using var b = new Browser();
         b.SignIn("clerk", "clerk");
-        var page = b.Get("/src/frmPL_SharingSlab.aspx");
-        Assert.EndsWith("/Default.aspx?denied=frmPL_SharingSlab.aspx", page.Url.ToString());
-        Assert.Contains("You have no access to frmPL_SharingSlab.aspx.", page.Body);
+        Assert.EndsWith("/Default.aspx?denied=" + page, b.Get("/src/" + page + query).Url.ToString());
+        Assert.Contains("You have no access to " + page + ".", b.Page.Body);
         Assert.EndsWith("/src/DividendRates.aspx?id=Add", b.Get("/src/DividendRates.aspx?id=Add").Url.ToString());
     }
 
