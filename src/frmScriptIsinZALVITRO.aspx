@@ -4,6 +4,7 @@
 <head runat="server"><title>Import scrips</title><script src="../js/common.js"></script></head>
 <body>
 <form id="form1" runat="server">
+  <asp:ScriptManager ID="ScriptManager1" runat="server" EnablePartialRendering="false" />
   <h2>Import scrips</h2>
   <p><asp:Label runat="server" AssociatedControlID="OFDSelectFile" Text="Scrip file (.txt: the file date yyyy-mm-dd on line 1, then Code, Symbol, Name, ISIN a line)" />
     <asp:FileUpload ID="OFDSelectFile" runat="server" /></p>
