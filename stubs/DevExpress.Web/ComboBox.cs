@@ -35,7 +35,8 @@ namespace DevExpress.Web.ASPxEditors
 
     /// <summary>
     /// Value is the selected item's own Value object; with no item matching, it is what was set or posted.
-    /// Items come from markup, from code, or from DataBind (DataSource or DataSourceID, with TextField and ValueField).
+    /// Items come from markup, from code, or from DataBind (DataSource or DataSourceID, with TextField and ValueField);
+    /// DataBind without a data source keeps the items there are.
     /// </summary>
     [ParseChildren(true), PersistChildren(false)]
     public class ASPxComboBox : DataBoundControl, IPostBackDataHandler, IPostBackEventHandler
@@ -124,9 +125,9 @@ namespace DevExpress.Web.ASPxEditors
         protected override void PerformDataBinding(IEnumerable data)
         {
             base.PerformDataBinding(data);
-            items.Clear();
             if (data == null)
                 return;
+            items.Clear();
             foreach (object row in data)
             {
                 object value = ValueField.Length > 0 ? DataBinder.GetPropertyValue(row, ValueField) : row;

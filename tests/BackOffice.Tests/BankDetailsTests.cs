@@ -34,7 +34,7 @@ public class BankDetailsTests
     }
 
     static List<Dictionary<string, object>> Accounts(string contact) => Db.Rows(
-        "select cbd_id, cbd_accountCategory as category, cbd_accountNumber as number, cbd_bankCode as bank from tbl_trans_contactBankDetails where cbd_cntId = $1 order by cbd_id", contact);
+        "select cbd_id, cbd_accountCategory as category, cbd_accountType as type, cbd_accountNumber as number, cbd_bankCode as bank from tbl_trans_contactBankDetails where cbd_cntId = $1 order by cbd_id", contact);
 
     static int Bank(string name) => (int)Db.Scalar("select bnk_id from tbl_master_bank where bnk_bankName = $1", name);
 
@@ -83,9 +83,13 @@ public class BankDetailsTests
         page = b.Post(target: Grid, argument: "EDIT|" + id);
         Assert.Equal(StateBank, page.Find("txtbankname").GetAttribute("value"));
         Assert.Equal("SB-101", page.Find("txtAccountNumber").GetAttribute("value"));
-        b.Post(new() { ["txtAccountNumber"] = "SB-102", ["txtbankname"] = "Andheri~City Bank~400037002~2" }, target: Grid, argument: "UPD");
+        // The edit form offers every category and type, and the row moves to the ones picked.
+        string Offered(string combo, string text) => page.Find(combo).QuerySelectorAll("option").Single(o => o.TextContent.Trim() == text).GetAttribute("value");
+        b.Post(new() { ["cmbCategory"] = Offered("cmbCategory", "Secondary"), ["cmbAccountType"] = Offered("cmbAccountType", "Current"),
+            ["txtAccountNumber"] = "SB-102", ["txtbankname"] = "Andheri~City Bank~400037002~2" }, target: Grid, argument: "UPD");
         var row = Assert.Single(Accounts(contact));
-        Assert.Equal(("Default", "SB-102", Bank("City Bank")), ((string)row["category"], (string)row["number"], (int)row["bank"]));
+        Assert.Equal(("Secondary", "Current", "SB-102", Bank("City Bank")),
+            ((string)row["category"], (string)row["type"], (string)row["number"], (int)row["bank"]));
     }
 
     [Theory]
