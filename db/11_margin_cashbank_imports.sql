@@ -1,5 +1,5 @@
 -- NSDL margin pledge instructions, INUX closing rates, FCStone margins and cash/bank entries, with their imports.
--- Every import file is plain comma-separated text (no quoted fields), dates as YYYY-MM-DD.
+-- Every import file is plain comma-separated text (no quoted fields), dates as YYYY-MM-DD, read by import_rows.
 
 create table Trans_NSDLMarginPledge (
     Pledge_ID serial primary key,
@@ -60,12 +60,6 @@ create table Trans_CashBankEntries (
 
 insert into Master_CashBankAccount values ('BANK01', 'State Bank current account', 'B'), ('CASH01', 'Cash in hand', 'C');
 
--- The lines of a file after its header row, each split at commas.
-create function ImportFileLines(filepath varchar) returns setof text[] language sql as $$
-    select string_to_array(l, ',') from regexp_split_to_table(pg_read_file(filepath), E'\r?\n') with ordinality t(l, n)
-    where n > 1 and trim(l) <> ''
-$$;
-
 -- Loads NSDL margin pledge instructions. File: a header row, then InstructionNo,PledgeDate,ClientID,ISIN,Quantity.
 -- A line whose ISIN no product has is left out; an instruction number loaded before is replaced.
 -- Result sets: the message; the lines left out (ISIN, instruction, client).
@@ -76,7 +70,7 @@ begin
     create temp table pledge_file on commit drop as
         select trim(f[1]) no, f[2]::date dt, trim(f[3]) client, trim(f[4]) isin, f[5]::numeric qty,
             (select min(Products_ID) from Master_Products where Products_ISIN = trim(f[4])) product
-        from ImportFileLines(filepath) f;
+        from import_rows(filepath) f;
     delete from Trans_NSDLMarginPledge where Pledge_InstructionNo in (select no from pledge_file where product is not null);
     insert into Trans_NSDLMarginPledge (Pledge_InstructionNo, Pledge_Date, Pledge_ClientID, Pledge_ProductID, Pledge_ISIN,
         Pledge_Quantity, Pledge_SegmentID, Pledge_ModifyUser, Pledge_ModifyTime)
@@ -98,7 +92,7 @@ begin
     create temp table rate_file on commit drop as
         select f[1]::date dt, trim(f[2]) symbol, f[3]::numeric rate,
             (select min(Products_ID) from Master_Products where Products_ShortName = trim(f[2])) product
-        from ImportFileLines(filepath) f;
+        from import_rows(filepath) f;
     delete from Trans_INUXClosingRates using rate_file where ClosingRate_ProductID = product and ClosingRate_Date = dt;
     insert into Trans_INUXClosingRates (ClosingRate_ProductID, ClosingRate_Date, ClosingRate_Rate, ClosingRate_ModifyUser, ClosingRate_ModifyTime)
         select product, dt, rate, modifyuser, now() from rate_file where product is not null;
@@ -122,7 +116,7 @@ begin
     create temp table margin_file on commit drop as
         select f[1]::date dt, trim(f[2]) account, f[3]::numeric cash, f[4]::numeric initial, f[5]::numeric maint,
             f[6]::numeric ote, f[7]::numeric nlv
-        from ImportFileLines(filepath) f
+        from import_rows(filepath) f
         where array_length(f, 1) = 7 and f[1] ~ '^\d{4}-\d{2}-\d{2}$'
             and array_to_string(f[3:7], ',') ~ '^(-?\d+(\.\d+)?,){4}-?\d+(\.\d+)?$';
     if importtype = 'M' then
@@ -167,7 +161,7 @@ begin
             coalesce(nullif(trim(f[6]), ''), '0')::numeric receipt, coalesce(nullif(trim(f[7]), ''), '0')::numeric payment,
             exists (select 1 from Trans_CashBankEntries where Entry_CompanyID = company_id and Entry_SegmentID = segmentid
                 and Entry_VoucherNo = trim(f[1])) used, ''::varchar status
-        from ImportFileLines(filepath) f;
+        from import_rows(filepath) f;
     if gentype = 'G' then
         update entry_file set status = case
             when not exists (select 1 from Master_CashBankAccount where CashBank_Code = bank) then 'Bank account not found'
