@@ -29,7 +29,7 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
         if (HttpContext.Current.Session["userid"] == null)
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "SighOff", "<script>SignOff();</script>");
-
+            return;
         }
         if (!IsPostBack)
         {
@@ -75,6 +75,7 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
     /// <param name="Time"></param>
     public void BindSourceExchange(string Time)
     {
+        string selected = DdlSourceExchange.SelectedValue;
         DdlSourceExchange.Items.Clear();
         DataTable dt = new DataTable();
         if (DdlTargetExchange.SelectedItem == null)
@@ -97,6 +98,10 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
         {
             DdlSourceExchange.Items.FindByValue(Session["usersegid"].ToString().Trim()).Selected = true;
         }
+        else if (DdlSourceExchange.Items.FindByValue(selected) != null)
+        {
+            DdlSourceExchange.SelectedValue = selected;
+        }
     }
 
     /// <summary>
@@ -104,6 +109,7 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
     /// </summary>
     public void BindTargetExchange()
     {
+        string selected = DdlTargetExchange.SelectedValue;
         DdlTargetExchange.Items.Clear();
         DataTable dt = new DataTable();
         dt = oDBEngine.GetDataTable("TBL_MASTER_COMPANYEXCHANGE", "distinct Case When exch_exchid='EXN0000002' Then 'NSE' When exch_exchid='EXB0000001' Then 'ZALVITRO' When exch_exchid='EXC0000001' Then 'CSE' Else null End as ExchangeSegmentName,exch_internalid as Internalid", " EXCH_SEGMENTID='CM' and Exch_Compid='" + SqlQuote(Session["LastCompany"].ToString()) + "'");
@@ -114,6 +120,10 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
             DdlTargetExchange.DataValueField = "Internalid";
             DdlTargetExchange.DataBind();
             dt.Dispose();
+        }
+        if (DdlTargetExchange.Items.FindByValue(selected) != null)
+        {
+            DdlTargetExchange.SelectedValue = selected;
         }
     }
 
@@ -390,7 +400,7 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
 
             if (chkselectall.Checked == true)
             {
-                if (oText.Text.ToString().Trim() != "0")
+                if (oText.Text.ToString().Trim() != "0" && oText.Text.ToString().Trim() != "")
                 {
                     DataRow dr1 = dt.NewRow();
                     dr1[0] = "IA";

@@ -169,7 +169,7 @@ public partial class Reports_PositionFileGreek : System.Web.UI.Page, System.Web.
                 else
                 {
                     DataTable dtCl = new DataTable();
-                    dtCl = oDBEngine.GetDataTable("tbl_master_contact", "cnt_internalID", " cnt_internalId like 'CL%' and cnt_internalid in(select grp_contactid from tbl_trans_group where grp_groupmaster in(" + HiddenField_Group.Value.ToString().Trim() + "))");
+                    dtCl = ClientsOfIds("cnt_internalid in(select grp_contactid from tbl_trans_group where grp_groupmaster in(@ids))", HiddenField_Group.Value.ToString().Trim());
                     if (dtCl.Rows.Count > 0)
                     {
                         for (int i = 0; i < dtCl.Rows.Count; i++)
@@ -202,7 +202,7 @@ public partial class Reports_PositionFileGreek : System.Web.UI.Page, System.Web.
                 else
                 {
                     DataTable dtCl = new DataTable();
-                    dtCl = oDBEngine.GetDataTable("tbl_master_contact", "cnt_internalID", " cnt_internalId like 'CL%' and cnt_branchid in(" + HiddenField_Branch.Value.ToString().Trim() + ")");
+                    dtCl = ClientsOfIds("cnt_branchid in(@ids)", HiddenField_Branch.Value.ToString().Trim());
                     if (dtCl.Rows.Count > 0)
                     {
                         for (int i = 0; i < dtCl.Rows.Count; i++)
@@ -221,6 +221,27 @@ public partial class Reports_PositionFileGreek : System.Web.UI.Page, System.Web.
 
     }
 
+
+    /// <summary>
+    /// The clients that the condition picks, its @ids standing for the comma-separated ids, one parameter each
+    /// </summary>
+    private DataTable ClientsOfIds(string condition, string ids)
+    {
+        DataTable dt = new DataTable();
+        using (SqlDataAdapter adap = new SqlDataAdapter("", System.Configuration.ConfigurationManager.AppSettings["DBConnectionDefault"]))
+        {
+            string[] id = ids.Split(',');
+            string names = "";
+            for (int n = 0; n < id.Length; n++)
+            {
+                names += (n == 0 ? "@id" : ",@id") + n;
+                adap.SelectCommand.Parameters.AddWithValue("@id" + n, id[n].Trim());
+            }
+            adap.SelectCommand.CommandText = "select cnt_internalID from tbl_master_contact where cnt_internalId like 'CL%' and " + condition.Replace("@ids", names);
+            adap.Fill(dt);
+        }
+        return dt;
+    }
 
     private void procedure()
     {
@@ -292,7 +313,7 @@ public partial class Reports_PositionFileGreek : System.Web.UI.Page, System.Web.
                                 sw.Write(r[a] + ",");
                             }
                         }
-                        else
+                        else if (a != i - 1)
                         {
                             sw.Write(",");
                         }
@@ -335,7 +356,8 @@ public partial class Reports_PositionFileGreek : System.Web.UI.Page, System.Web.
     }
     protected void btnGenerate_Click(object sender, EventArgs e)
     {
-        procedure();
+        if (HttpContext.Current.Session["userid"] != null)
+            procedure();
 
     }
     private void filegenerate()

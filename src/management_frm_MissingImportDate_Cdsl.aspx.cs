@@ -29,7 +29,7 @@ public partial class management_frm_MissingImportDate_Cdsl : System.Web.UI.Page
             DateTime dt;
             dt = System.DateTime.Today;
             DateTime firstDate;
-            firstDate = System.Convert.ToDateTime(dt.Month + "/01/" + dt.Year + " 12:00:00 AM");
+            firstDate = new DateTime(dt.Year, dt.Month, 1);
             dtexec.Value = firstDate;
             dtexecTo.Value = dt;
         }
@@ -46,8 +46,8 @@ public partial class management_frm_MissingImportDate_Cdsl : System.Web.UI.Page
             {
                 sda.SelectCommand.CommandType = CommandType.StoredProcedure;
                 sda.SelectCommand.CommandTimeout = 600;
-                sda.SelectCommand.Parameters.AddWithValue("@startDate", Convert.ToString(dtexec.Value).Split(' ')[0]);
-                sda.SelectCommand.Parameters.AddWithValue("@endDate", Convert.ToString(dtexecTo.Value).Split(' ')[0]);
+                sda.SelectCommand.Parameters.AddWithValue("@startDate", dtexec.Value);
+                sda.SelectCommand.Parameters.AddWithValue("@endDate", dtexecTo.Value);
                 sda.Fill(ds);
                 gridMissingDateTransaction.DataSource = ds.Tables[0];
                 gridMissingDateTransaction.DataBind();

@@ -120,4 +120,19 @@ public class CdslPositionPoolTests
         Assert.Equal(0L, Db.Scalar("select count(*) from Trans_DematTransactions where DT_OwnAcS = $1", Id(source)));
         Assert.Contains("FnAlert('1');", Screen(b, Account("[POOL]"), target, "2026002N").Body);
     }
+
+    // Each exchange list keeps its choice when the other one changes; a lapsed session is signed off.
+    [Fact]
+    public void ExchangeChoicesAreKeptAndALapsedSessionSignsOff()
+    {
+        using var b = Open("PoolToPoolTransfer.aspx");
+        string Chosen(string id) => b.Page.Find(id).QuerySelector("option[selected]")?.GetAttribute("value");
+        b.Post(new() { ["HiddenField_Chk"] = "TargetExchange", ["DdlTargetExchange"] = "4" }, button: "BtnChk");
+        b.Post(new() { ["HiddenField_Chk"] = "SourceExchange", ["DdlSourceExchange"] = "4" }, button: "BtnChk");
+        Assert.Equal("4 4", Chosen("DdlSourceExchange") + " " + Chosen("DdlTargetExchange"));
+        b.Post(new() { ["HiddenField_Chk"] = "TargetExchange", ["DdlTargetExchange"] = "1" }, button: "BtnChk");
+        Assert.Equal("4 1 ~4", Chosen("DdlSourceExchange") + " " + Chosen("DdlTargetExchange") + " " + b.Page.Find("DdlSourcePoolAc").QuerySelector("option").GetAttribute("value")[^2..]);
+        using var lapsed = new Browser();
+        Assert.Contains("SignOff();", lapsed.Get("/src/PoolToPoolTransfer.aspx").Body);
+    }
 }
