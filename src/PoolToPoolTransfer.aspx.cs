@@ -184,6 +184,8 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
     /// </summary>
     protected void BtnChk_Click(Object sender, EventArgs e)
     {
+        if (HttpContext.Current.Session["userid"] == null)
+            return;
         if (HiddenField_Chk.Value.ToString().Trim() == "SourceExchange")
         {
             BindTargetExchange();
@@ -283,11 +285,13 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
     }
     protected void btnProcessing1_Click(object sender, EventArgs e)
     {
-        InsertProcedure();
+        if (HttpContext.Current.Session["userid"] != null)
+            InsertProcedure();
     }
     protected void btnProcessing2_Click(object sender, EventArgs e)
     {
-        InsertProcedure();
+        if (HttpContext.Current.Session["userid"] != null)
+            InsertProcedure();
     }
 
     /// <summary>
@@ -295,7 +299,8 @@ public partial class management_PoolToPoolTransfer : System.Web.UI.Page
     /// </summary>
     protected void BtnScreen_Click(object sender, EventArgs e)
     {
-        GridBind();
+        if (HttpContext.Current.Session["userid"] != null)
+            GridBind();
     }
 
     protected void GrdPoolToPool_RowCreated(object sender, GridViewRowEventArgs e)

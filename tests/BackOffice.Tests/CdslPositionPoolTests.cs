@@ -134,5 +134,6 @@ public class CdslPositionPoolTests
         Assert.Equal("4 1 ~4", Chosen("DdlSourceExchange") + " " + Chosen("DdlTargetExchange") + " " + b.Page.Find("DdlSourcePoolAc").QuerySelector("option").GetAttribute("value")[^2..]);
         using var lapsed = new Browser();
         Assert.Contains("SignOff();", lapsed.Get("/src/PoolToPoolTransfer.aspx").Body);
+        Assert.Contains("SignOff();", lapsed.Post(button: "BtnScreen").Body);
     }
 }
