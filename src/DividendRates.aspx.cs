@@ -112,7 +112,7 @@ public partial class Management_DividendRates : System.Web.UI.Page
             , @"'" + dtDate.Date.ToString("yyyy-MM-dd") + @"','" +
                 SqlText(txtasset_hidden.Text.Split('~')[0]) + @"','" +
                 SqlText(txtRate.Text) + @"','" +
-                oDBEngine.GetDate() + @"','" +
+                oDBEngine.GetDate().ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture) + @"','" +
                 SqlText(Convert.ToString(Session["UserId"])) + @"'");
 
         
@@ -143,7 +143,7 @@ public partial class Management_DividendRates : System.Web.UI.Page
         {
             if (id == "Add")
             {
-                ReCount = 1;
+                ReCount = isRecordExists(LocalAsset, LocalDate);
                 if (ReCount == 1)
                 {
                     RetCount = InsertValue(LocalAsset, LocalDate);
@@ -188,7 +188,7 @@ public partial class Management_DividendRates : System.Web.UI.Page
                 {
                     CntUpdated = oDBEngine.SetFieldValue("Trans_DividendRates",
                     "DividendRates_ExDate='" +
-                     dtDate.Value +
+                     dtDate.Date.ToString("yyyy-MM-dd") +
                     "',DividendRates_AssetID='" +
                      SqlText(txtasset_hidden.Text.Split('~')[0]) +
                     "',DividendRates_Rate='" +

@@ -208,7 +208,7 @@ public partial class management_FXCPRatePopup : System.Web.UI.Page
             }
             else
             {
-                string method = id;
+                string method = HttpUtility.JavaScriptStringEncode(id);
                 string strJavascript = "";
                 strJavascript = "<script language='javascript'>window.opener.PopulateGrid('" + method + "');window.close();</script>";
                 ClientScript.RegisterStartupScript(this.GetType(), "JScript", strJavascript);

@@ -32,11 +32,11 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
     {
         AccessDataSourceaccount.SelectCommand = "SELECT MainAccount_Name,MainAccount_AccountCode FROM [Master_MainAccount]";
         ddlunracc.DataBind();
+        e1 = Session["userlastsegment"].ToString();
         if (!IsPostBack)
         {
             this.ShowForm();
             txtGroup.Attributes.Add("onkeyup", "CallAjax(this,'GroupHrchyCH',event)");
-            e1 = Session["userlastsegment"].ToString();
             if (Session["userlastsegment"].ToString() == "3")
             {
                 txtGroup.Enabled = false;
@@ -305,10 +305,10 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
             { kisanbharat = Convert.ToDecimal(0); }
             else { kisanbharat = Convert.ToDecimal(TxtKBC.Text.ToString()); }
             //-------------------update statement for data----------------------//
-            string strQuery = "ServTax_CompanyID='" + SqlEscape(Convert.ToString(ddlcmpname.SelectedItem.Value)) + "', ServTax_ExchangeSegmentID='" + SqlEscape(segment) + "',  ServTax_DateFrom='" + Dateedit.Value + "', ServTax_Rate=" + taxrate + ", " +
+            string strQuery = "ServTax_CompanyID='" + SqlEscape(Convert.ToString(ddlcmpname.SelectedItem.Value)) + "', ServTax_ExchangeSegmentID='" + SqlEscape(segment) + "',  ServTax_DateFrom='" + Dateedit.Date.ToString("yyyy-MM-dd") + "', ServTax_Rate=" + taxrate + ", " +
             "ServTax_EduCess=" + edurate + ", ServTax_HgrEduCess=" + highedurate + ", ServTax_ChargeTo='" + SqlEscape(cmbcharge.SelectedItem.Value) + "'," +
             " ServTax_GnAcCodeRealised='" + SqlEscape(acc) + "', ServTax_SbAcCodeRealised='" + SqlEscape(reacc) + "', ServTax_GnAcCodeUnRealised='" + SqlEscape(unacc) + "', ServTax_SbAcCodeUnRealised='" + SqlEscape(unreacc) + "'," +
-            "  ServTax_CreateUser=" + createuser + ",ServTax_ModifyUser='" + lastmodifyuser + "',ServTax_ModifyDateTime='" + modifydate + "',ServTax_ChargeGroupID='" + SqlEscape(group) + "',ServTax_SBC=" + swachhbharat + ",ServTax_KKC=" + kisanbharat;
+            "  ServTax_ModifyUser='" + lastmodifyuser + "',ServTax_ModifyDateTime='" + modifydate + "',ServTax_ChargeGroupID='" + SqlEscape(group) + "',ServTax_SBC=" + swachhbharat + ",ServTax_KKC=" + kisanbharat;
                        
 
             oDBEngine.InsertDataFromAnotherTable("Config_ServTax_Log(ServTax_ID, ServTax_CompanyID, ServTax_ExchangeSegmentID, ServTax_ChargeGroupID, ServTax_DateFrom, ServTax_DateTo, ServTax_Rate, ServTax_EduCess, ServTax_HgrEduCess, ServTax_ChargeTo,ServTax_GnAcCodeRealised,ServTax_SbAcCodeRealised,ServTax_GnAcCodeUnRealised,ServTax_SbAcCodeUnRealised,ServTax_CreateUser,ServTax_CreateDateTime,ServTax_ModifyUser,ServTax_ModifyDateTime,ServTax_status,ServTax_SBC,ServTax_KKC)",
@@ -341,7 +341,7 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
                 ddlunrsubacc.Enabled = true;
                 ddlrsubacc.Enabled = true;
                 
-                createdate = oDBEngine.GetDate().ToString();
+                createdate = oDBEngine.GetDate().ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
                 Session["cdate"] = createdate;
                 string connectionString = ConfigurationSettings.AppSettings["DBConnectionDefault"];
                 SqlConnection con = new SqlConnection(connectionString);
@@ -433,7 +433,7 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
                     {
                         cmd.Parameters.AddWithValue("@ServTax_GnAcCodeUnRealised", "");
                     }
-                    if (ddlunrsubacc.Items.Count != 0)
+                    if (ddlunrsubacc.SelectedItem != null)
                     {
                         cmd.Parameters.AddWithValue("@ServTax_SbAcCodeUnRealised", ddlunrsubacc.SelectedItem.Value);
                     }
@@ -441,7 +441,7 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
                     {
                         cmd.Parameters.AddWithValue("@ServTax_SbAcCodeUnRealised", "");
                     }
-                    if (ddlrsubacc.Items.Count != 0)
+                    if (ddlrsubacc.SelectedItem != null)
                     {
                         cmd.Parameters.AddWithValue("@ServTax_SbAcCodeRealised", ddlrsubacc.SelectedItem.Value);
                     }
@@ -491,8 +491,9 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
                 }
             }
             }
-            catch
+            catch (Exception ex)
             {
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript3", "<script>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
             }
         }
     }

@@ -124,13 +124,15 @@ public partial class management_subbrkgsetup1 : System.Web.UI.Page, System.Web.U
         string subbokerageMain_ID;
         subbokerageMain_ID = e.Keys[0].ToString();
         string oDBConnection = ConfigurationSettings.AppSettings["DBConnectionDefault"];
-        SqlConnection SqlCon = new SqlConnection(oDBConnection);
+        using (SqlConnection SqlCon = new SqlConnection(oDBConnection))
+        using (SqlCommand SqlComm = new SqlCommand("[Sp_SubBrokerage_Delete]", SqlCon))
+        {
         SqlCon.Open();
-        SqlCommand SqlComm = new SqlCommand("[Sp_SubBrokerage_Delete]", SqlCon);
         SqlComm.CommandType = CommandType.StoredProcedure;
         SqlComm.Parameters.AddWithValue("@SubBrokerageMain_ID", subbokerageMain_ID);
         SqlComm.Parameters.AddWithValue("@Mode", "main");
         SqlComm.ExecuteNonQuery();
+        }
         string seg= ddlsegment.Value.ToString();
         string CompanyID = HttpContext.Current.Session["LastCompany"].ToString();
         string contactID;

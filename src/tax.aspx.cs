@@ -46,11 +46,11 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
 
         ddlunracc.DataBind();
 
+        e1 = Session["userlastsegment"].ToString();
         if (!IsPostBack)
         {
             ShowForm();
             txtGroup.Attributes.Add("onkeyup", "CallAjax(this,'GroupHrchyCH',event)");
-            e1 = Session["userlastsegment"].ToString();
             if (Session["userlastsegment"].ToString() == "3")
             {
                 txtGroup.Enabled=false;
@@ -405,7 +405,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
 
             string Str = "ServTax_CompanyID='" + EscapeSql(ddlcmpname.SelectedItem.Value) + "', " +
                 "ServTax_ExchangeSegmentID='" + EscapeSql(segment) + "'," +
-                "  ServTax_DateFrom='" + Dateedit.Value + "', " +
+                "  ServTax_DateFrom='" + Dateedit.Date.ToString("yyyy-MM-dd") + "', " +
                 "ServTax_Rate=" + taxrate + ", " +
                 "ServTax_EduCess=" + edurate + ", " +
                 "ServTax_HgrEduCess=" + highedurate + ", " +
@@ -414,7 +414,6 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
                 "ServTax_SbAcCodeRealised='" + EscapeSql(reacc) + "', " +
                 "ServTax_GnAcCodeUnRealised='" + EscapeSql(unacc) + "', " +
                 "ServTax_SbAcCodeUnRealised='" + EscapeSql(unreacc) + "'," +
-                "  ServTax_CreateUser=" + createuser + "," +
                 "ServTax_ModifyUser='" + EscapeSql(lastmodifyuser) + "'," +
                 "ServTax_ModifyDateTime='" + EscapeSql(modifydate) + "'," +
                 "ServTax_ChargeGroupID='" + EscapeSql(group) + "'," +
@@ -466,7 +465,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
                     ddlrsubacc.Enabled = true;
                     ddlunrsubacc.Enabled = true;
 
-                    createdate = oDBEngine.GetDate().ToString();
+                    createdate = oDBEngine.GetDate().ToString("MM/dd/yyyy hh:mm:ss tt", System.Globalization.CultureInfo.InvariantCulture);
 
 
 
@@ -572,7 +571,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
                     }
 
 
-                    if (ddlunrsubacc.Items.Count != 0)
+                    if (ddlunrsubacc.SelectedItem != null)
                     {
                         TaxInsert.Parameters.AddWithValue("@ServTax_SbAcCodeUnRealised", ddlunrsubacc.SelectedItem.Value);
                     }
@@ -581,7 +580,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
                         TaxInsert.Parameters.AddWithValue("@ServTax_SbAcCodeUnRealised", "");
                     }
 
-                    if (ddlrsubacc.Items.Count != 0)
+                    if (ddlrsubacc.SelectedItem != null)
                     {
                         TaxInsert.Parameters.AddWithValue("@ServTax_SbAcCodeRealised", ddlrsubacc.SelectedItem.Value);
                     }
@@ -630,9 +629,9 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
                 }
 
             }
-            catch
+            catch (Exception ex)
             {
-
+                ClientScript.RegisterStartupScript(GetType(), "JScript3", "<script>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "');</script>");
             }
         }
 

@@ -68,6 +68,16 @@ public class DividendFxTests
         Assert.Equal(2m, Db.Scalar("select DividendRates_Rate from Trans_DividendRates where DividendRates_ID = $1 and DividendRates_AssetID = 1", id));
     }
 
+    [Fact]
+    public void SameAssetAndExDateAgainIsRefusedOnAdd()
+    {
+        using var b = Open("DividendRates.aspx?id=Add");
+        SaveDividend(b, "Infosys [INFY]", "2", "07/10/2031", "1");
+        b.Get("/src/DividendRates.aspx?id=Add");
+        Assert.Contains("alert('Records Already Exists.!!!')", SaveDividend(b, "Infosys [INFY]", "2", "07/10/2031", "2").Body);
+        Assert.Equal(1L, Db.Scalar("select count(*) from Trans_DividendRates where DividendRates_ExDate = '2031-07-10'"));
+    }
+
     [Theory]
     [InlineData("Infosys", "")]
     [InlineData("Nothing", "No Record Found")]

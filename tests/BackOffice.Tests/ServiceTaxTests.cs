@@ -17,7 +17,7 @@ public class ServiceTaxTests
         "insert into Config_ServTax (ServTax_CompanyID, ServTax_ExchangeSegmentID, ServTax_ChargeGroupID, ServTax_DateFrom, ServTax_Rate, "
         + "ServTax_EduCess, ServTax_HgrEduCess, ServTax_ChargeTo, ServTax_GnAcCodeRealised, ServTax_SbAcCodeRealised, ServTax_GnAcCodeUnRealised, "
         + "ServTax_SbAcCodeUnRealised, ServTax_CreateUser, ServTax_SBC, ServTax_KKC) values ('COR0000001', '1', $2, $1, 12, 2, 1, '2', "
-        + "'SYSTM00002', $3, 'SYSTM00001', '0', 1, 0.5, 0.25) returning ServTax_ID", date, group, subAccount);
+        + "'SYSTM00002', $3, 'SYSTM00001', '0', 7, 0.5, 0.25) returning ServTax_ID", date, group, subAccount);
 
     static Dictionary<string, string> Form(string date, string group) => new()
     {
@@ -68,8 +68,27 @@ public class ServiceTaxTests
         var log = Assert.Single(Db.Rows("select * from Config_ServTax_Log where ServTax_ID = $1", id));
         Assert.Equal((12m, 0.25m, "U"), ((decimal)log["servtax_rate"], (decimal)log["servtax_kkc"], (string)log["servtax_status"]));
         var row = Db.Rows("select * from Config_ServTax where ServTax_ID = $1", id)[0];
-        Assert.Equal((18m, "STR02", "", "1"), ((decimal)row["servtax_rate"], (string)row["servtax_sbaccoderealised"],
-            (string)row["servtax_sbaccodeunrealised"], (string)row["servtax_modifyuser"]));
+        Assert.Equal((18m, "STR02", "", "1", 7), ((decimal)row["servtax_rate"], (string)row["servtax_sbaccoderealised"],
+            (string)row["servtax_sbaccodeunrealised"], (string)row["servtax_modifyuser"], (int)row["servtax_createuser"]));
+    }
+
+    // A sub-account list filled but none chosen saves none; a rate that is no number is answered with the error.
+    [Theory]
+    [InlineData("management_vat", 1)]
+    [InlineData("tax", 2)]
+    public void AddWithNoSubAccountChosenSavesAndAFailedAddIsShown(string page, int day)
+    {
+        using var b = new Browser();
+        b.SignIn();
+        b.Get($"/src/{page}.aspx?id=ADD");
+        b.Post(new() { ["ddlrmainacc"] = "SYSTM00002" }, target: "ddlrsubacc", argument: "SYSTM00002");
+        Assert.Contains("winclose();</script>", b.Post(Form($"06/{day:00}/2031", "CG01"), button: "Button1").Body);
+        Assert.Equal("", Db.Scalar("select ServTax_SbAcCodeRealised from Config_ServTax where ServTax_DateFrom = $1", new DateTime(2031, 6, day)));
+        b.Get($"/src/{page}.aspx?id=ADD");
+        var fields = Form($"07/{day:00}/2031", "CG01");
+        fields["txttaxrate"] = "12%";
+        Assert.Contains("<script>alert('Input string was not in a correct format.');</script>", b.Post(fields, button: "Button1").Body);
+        Assert.Equal(0L, Db.Scalar("select count(*) from Config_ServTax where ServTax_DateFrom = $1", new DateTime(2031, 7, day)));
     }
 
     [Theory]
