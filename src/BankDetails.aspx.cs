@@ -192,7 +192,7 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
         string[] bnk = str.Split('~');
         string filter = "";
 
-        if (bnk[0].ToString() != "")
+        if (bnk.Length == 4 && bnk[0].ToString() != "")
         {
             if (bnk[3].ToString() == "0")
             {
@@ -224,6 +224,8 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
                     filter = filter + " bnk_micrno='" + SqlEscape(bnk[2].ToString()) + "'";
 
             }
+            if (filter.EndsWith(" and "))
+                filter = filter.Substring(0, filter.Length - 5);
             if (filter != "")
             {
                 string[,] bnkid = objEngine.GetFieldValue(" tbl_master_bank", " bnk_id", filter, 1);
@@ -234,17 +236,20 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
                 else
                 {
                     lblmessage.Text = "Bank Name is not available in the database!";
+                    e.Cancel = true;
                 }
             }
             else
             {
                 lblmessage.Text = "Bank Name is not available in the database!";
+                e.Cancel = true;
                 BankDetailsGrid.CancelEdit();
             }
         }
         else
         {
             lblmessage.Text = "Please enter a valid Bank Name!";
+            e.Cancel = true;
             BankDetailsGrid.CancelEdit();
         }
     }
@@ -262,7 +267,7 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
             return;
         }
 
-        if (e.NewValues["BankName1"].ToString() == "")
+        if (Convert.ToString(e.NewValues["BankName1"]) == "")
         {
             e.RowError = "Please select Bank Name.";
             return;
@@ -285,7 +290,7 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
             string Category = e.NewValues["Category"].ToString();
             string[,] CategoryDefault = objEngine.GetFieldValue("tbl_trans_contactBankDetails", "cbd_id", " cbd_cntId='" + Session["KeyVal_InternalID"].ToString() + "' and cbd_accountCategory='" + SqlEscape(Category) + "'", 1);
 
-            if (CategoryDefault[0, 0] != "n" && key != CategoryDefault[0, 0])
+            if (CategoryDefault[0, 0] != "n" && key != CategoryDefault[0, 0] && Category == "Default")
             {
                 e.RowError = "Default Category Already Exists!";
                 return;
@@ -300,7 +305,7 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
         string[] bnk = str.Split('~');
         string filter = "";
 
-        if (bnk[0].ToString() != "")
+        if (bnk.Length == 4 && bnk[0].ToString() != "")
         {
             if (bnk[3].ToString() == "0")
             {
@@ -332,6 +337,8 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
                     filter = filter + " bnk_micrno='" + SqlEscape(bnk[2].ToString()) + "'";
 
             }
+            if (filter.EndsWith(" and "))
+                filter = filter.Substring(0, filter.Length - 5);
             if (filter != "")
             {
                 string[,] bnkid = objEngine.GetFieldValue(" tbl_master_bank", " bnk_id", filter, 1);
@@ -341,22 +348,28 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
                 }
                 else
                 {
+                    lblmessage.Text = "Bank Name is not available in the database!";
+                    e.Cancel = true;
                     BankDetailsGrid.CancelEdit();
                 }
             }
             else
             {
+                lblmessage.Text = "Bank Name is not available in the database!";
+                e.Cancel = true;
                 BankDetailsGrid.CancelEdit();
             }
         }
         else
         {
+            lblmessage.Text = "Please enter a valid Bank Name!";
+            e.Cancel = true;
             BankDetailsGrid.CancelEdit();
         }
     }
 
     protected void chkPortFoilio_CheckedChanged(object sender, EventArgs e)
     {
-        TxtPortFoilioAmount.Enabled = true;
+        TxtPortFoilioAmount.Enabled = chkPortFoilio.Checked;
     }
 }

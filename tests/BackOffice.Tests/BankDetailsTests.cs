@@ -106,7 +106,7 @@ public class BankDetailsTests
     }
 
     [Fact]
-    public void OnlyOneDefaultAccountAndNoCategoryOfAnotherAccount()
+    public void OnlyOneDefaultAccountWhileOtherCategoriesMayRepeat()
     {
         using var b = Open(out var contact);
         Add(b, "Default", "Saving", StateBank);
@@ -118,6 +118,10 @@ public class BankDetailsTests
         var page = Edit(b, accounts[1]["cbd_id"], new() { ["cmbCategory"] = "Default" });
         Assert.Contains("Default Category Already Exists!", page.Find(Grid).TextContent);
         Assert.Equal("Secondary", Accounts(contact)[1]["category"]);
+        // Another category may repeat, and its accounts stay editable.
+        Add(b, "Secondary", "Saving", StateBank);
+        Edit(b, Accounts(contact)[2]["cbd_id"], new() { ["txtAccountNumber"] = "S-3" });
+        Assert.Equal("S-3", Accounts(contact)[2]["number"]);
     }
 
     [Theory]
@@ -149,7 +153,35 @@ public class BankDetailsTests
         Add(b, "Default", "Saving", StateBank, "SB-1");
         var page = Edit(b, Accounts(contact)[0]["cbd_id"], new() { ["txtAccountNumber"] = "SB-2", ["txtbankname"] = "Nobank~Nowhere~1~0" });
         Assert.Null(page.Find("txtbankname"));
+        Assert.Equal("Bank Name is not available in the database!", page.Find("lblmessage").TextContent);
         var row = Assert.Single(Accounts(contact));
         Assert.Equal(("SB-1", Bank("State Bank")), ((string)row["number"], (int)row["bank"]));
+    }
+
+    [Fact]
+    public void ABankTypedWithoutPickingIsRefusedOnAddAndEditAndOneNotFoundKeepsTheNewForm()
+    {
+        using var b = Open(out var contact);
+        Assert.Equal("Please enter a valid Bank Name!", Add(b, "Default", "Saving", "State Bank").Find("lblmessage").TextContent);
+        Assert.NotNull(Add(b, "Default", "Saving", "Nobank~Nowhere~1~0").Find("txtbankname"));
+        Assert.Empty(Accounts(contact));
+        b.Post(target: Grid, argument: "CANCEL");
+        Add(b, "Default", "Saving", StateBank, "SB-1");
+        var page = Edit(b, Accounts(contact)[0]["cbd_id"], new() { ["txtAccountNumber"] = "SB-2", ["txtbankname"] = "State Bank" });
+        Assert.Equal("Please enter a valid Bank Name!", page.Find("lblmessage").TextContent);
+        Assert.Equal("SB-1", Assert.Single(Accounts(contact))["number"]);
+    }
+
+    [Fact]
+    public void ABankWithoutMicrIsStoredOnAddAndEdit()
+    {
+        var name = "Plain " + Guid.NewGuid().ToString("N")[..6];
+        Db.Execute("insert into tbl_master_bank (bnk_bankName, bnk_branchName, bnk_micrNo) values ($1, 'Main', '')", name);
+        using var b = Open(out var contact);
+        Add(b, "Default", "Saving", name + "~Main~~0", "PB-1");
+        // The edit form brings the bank back as picked, with its empty MICR; only the number changes.
+        Edit(b, Assert.Single(Accounts(contact))["cbd_id"], new() { ["txtAccountNumber"] = "PB-2" });
+        var row = Assert.Single(Accounts(contact));
+        Assert.Equal(("PB-2", Bank(name)), ((string)row["number"], (int)row["bank"]));
     }
 }
