@@ -157,7 +157,7 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
 
             // The file is saved without its extension. str is set here so that the finally block
             // can delete exactly this file.
-            string path = str = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], ImportFileName);
+            string path = str = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], Guid.NewGuid().ToString("N") + "_" + ImportFileName);
             FileControle.SaveAs(path);
 
             // Each entry packs name, type, length, value and direction separated by '|'. Currency

@@ -52,7 +52,7 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
 
         if (!IsPostBack)
         {
-            Page.ClientScript.RegisterStartupScript(this.GetType(), "heightL", "<script>PageLoad();</script>");
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageLoad", "<script>PageLoad();</script>");
         }
 
     }
@@ -63,6 +63,7 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
     string strCon;
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        String SaveCSv = null;
         try
         {
             if (OFDSelectFile.HasFile)
@@ -75,7 +76,7 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
                 UploadPath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N") + ".tmp");
                 OFDSelectFile.PostedFile.SaveAs(UploadPath);
                 FFIXCSV = new FileInfo(UploadPath);
-                String SaveCSv = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+                SaveCSv = System.IO.Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], Guid.NewGuid().ToString("N") + "_" + FileName);
                 FFIXCSV = new FileInfo(UploadPath);
                 File.Copy(UploadPath, SaveCSv, true);
                 ExportCSV.Classes.ClsSQLCSV oClsSQLCSV = new ExportCSV.Classes.ClsSQLCSV();
@@ -113,14 +114,6 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
                    
                     if (dsImp.Tables.Count > 0)
                     {
-                        if (File.Exists(UploadPath))
-                        {
-                            File.Delete(UploadPath);
-                        }
-                        if (File.Exists(SaveCSv))
-                        {
-                            File.Delete(SaveCSv);
-                        }
                         if (ddlImport_Compare.SelectedValue == "M")
                         {
                             if (dsImp.Tables[0].Rows.Count > 0)
@@ -160,6 +153,17 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
         {
             Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript16", @"<script language='javascript'>Page_Load();</script>");
             Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript18", @"<script language='javascript'>alert('Some Problem With Import/Compare.Sorry For InConvienence. Please try again');</script>");
+        }
+        finally
+        {
+            if (File.Exists(UploadPath))
+            {
+                File.Delete(UploadPath);
+            }
+            if (File.Exists(SaveCSv))
+            {
+                File.Delete(SaveCSv);
+            }
         }
 
 

@@ -36,6 +36,7 @@ public partial class management_Import_NSDLMarginPledge : System.Web.UI.Page
     protected void BtnSave_Click(object sender, EventArgs e)
     {
         string saveLocation = string.Empty;
+        string path = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
 
@@ -50,7 +51,7 @@ public partial class management_Import_NSDLMarginPledge : System.Web.UI.Page
 
             System.IO.FileInfo objFile = new System.IO.FileInfo(saveLocation);
 
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], Guid.NewGuid().ToString("N") + "_" + FileName);
 
             System.IO.FileInfo FIICXCSV = new System.IO.FileInfo(saveLocation);
             string[] strValues = new string[4];
@@ -94,18 +95,22 @@ public partial class management_Import_NSDLMarginPledge : System.Web.UI.Page
                         }
                     }
                 }
-                if (System.IO.File.Exists(saveLocation))
-                {
-                    System.IO.File.Delete(saveLocation);
-                }
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
             }
         }
         catch (Exception ex)
         {
+            Page.ClientScript.RegisterStartupScript(GetType(), "JScript18", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(saveLocation))
+            {
+                System.IO.File.Delete(saveLocation);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
 }

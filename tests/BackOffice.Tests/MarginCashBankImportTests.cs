@@ -54,6 +54,28 @@ public class MarginCashBankImportTests
         Assert.Equal(2501.25m, Db.Scalar("select ClosingRate_Rate from Trans_INUXClosingRates join Master_Products on Products_ID = ClosingRate_ProductID where Products_ShortName = 'RELIANCE' and ClosingRate_Date = '2031-03-05'"));
     }
 
+    [Fact]
+    public void MarginPledgeFileThatCannotBeReadShowsTheError()
+    {
+        using var b = Open("management_Import_NSDLMarginPledge.aspx");
+        var p = Upload(b, "bad.csv", "h\nX1,notadate,CL00000001,INE002A01018,1\n");
+        Assert.Matches("alert\\('.*notadate.*Error importing. Please try again'\\)", p.Body);
+    }
+
+    // Four users upload files of one name at once; each file's lines are imported, once.
+    [Theory]
+    [InlineData("management_Import_NSDLMarginPledge.aspx", "{0},2026-12-01,CL00000001,INE002A01018,1", "Trans_NSDLMarginPledge where Pledge_InstructionNo")]
+    [InlineData("Import_Custom_CashBank.aspx", "{0},2026-12-01,BANK01,CL00000001,n,1,", "Trans_CashBankEntries where Entry_VoucherNo")]
+    public void SameNamedUploadsAtOnceImportTheirOwnFile(string page, string line, string rows)
+    {
+        string id = "S" + Id();
+        var users = Enumerable.Range(0, 4).Select(_ => Open(page)).ToList();
+        Parallel.For(0, 4, i => Upload(users[i], "same.csv", "h\n" + string.Join("\n", Enumerable.Range(0, i + 1).Select(k => string.Format(line, id + i + k)))));
+        users.ForEach(u => u.Dispose());
+        for (int i = 0; i < 4; i++)
+            Assert.Equal(i + 1L, Db.Scalar($"select count(*) from {rows} like $1", id + i + "_"));
+    }
+
     [Theory]
     [InlineData("management_Import_NSDLMarginPledge.aspx", "Import_NSDLMarginPledgeInstructions")]
     [InlineData("frm_INUXClosingRates.aspx", "Import_INUXClosingRates")]
@@ -70,6 +92,10 @@ public class MarginCashBankImportTests
         var logs = Directory.GetFiles(Path.Combine(root.FullName, "ExportFiles", "ServerDebugging")).Select(File.ReadAllText);
         Assert.Contains(logs, l => l.StartsWith("EXEC " + procedure + " @Module=") && l.Contains(file));
     }
+
+    [Fact]
+    public void FCStoneMarginPageRunsPageLoadOnFirstLoad() =>
+        Assert.Contains("<script>PageLoad();</script>", Open("Import_FCStoneMargin.aspx").Page.Body);
 
     [Fact]
     public void FCStoneMarginImportThenCompareSendsWorkbooks()
