@@ -34,14 +34,14 @@ public partial class management_dailyvariframe_MCXSX : System.Web.UI.Page
     private string date;
     private string isin;
     private string settlementId;
-    private static string path;
-    private static string path1;
-    private static string FileName;
-    private static string s;
-    private static string pathHolding;
-    private static string pathRemat;
-    private static String time;
-    private static String cannotParse;
+    private string path;
+    private string path1;
+    private string FileName;
+    private string s;
+    private string pathHolding;
+    private string pathRemat;
+    private String time;
+    private String cannotParse;
 
     #region Protected Data Member
     protected void Page_PreInit(object sender, EventArgs e)
@@ -74,10 +74,14 @@ public partial class management_dailyvariframe_MCXSX : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string DestFilePath = "";
         try
         {
-            string DestFilePath = "";
-            if (MarketStatsSelectFile.FileContent.Length != 0)
+            if (MarketStatsSelectFile.FileContent.Length != 0 && System.IO.Path.GetExtension(MarketStatsSelectFile.FileName).ToLower() != ".csv")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Only .csv Files Allowed!');</script>");
+            }
+            else if (MarketStatsSelectFile.FileContent.Length != 0)
             {
                 path = string.Empty;
                 path1 = string.Empty;
@@ -87,7 +91,7 @@ public partial class management_dailyvariframe_MCXSX : System.Web.UI.Page
                 cannotParse = String.Empty;
                 TransctionDescription td = new TransctionDescription();
                 FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                FileName = System.IO.Path.GetFileName(FilePath);
+                FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(FilePath);
                 hdfname.Value = FileName;
                 DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
@@ -122,14 +126,6 @@ public partial class management_dailyvariframe_MCXSX : System.Web.UI.Page
 
 
                 SQLProcedures.SelectProcedureArr("[Import_VAR_MCXSX]", InputName, InputType, InputValue);
-                if (System.IO.File.Exists(DestFilePath))
-                {
-                    System.IO.File.Delete(DestFilePath);
-                }
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
                 this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('VaR File Imported Successfully!');</script>");
             }
             else
@@ -139,6 +135,18 @@ public partial class management_dailyvariframe_MCXSX : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(DestFilePath))
+            {
+                System.IO.File.Delete(DestFilePath);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
     public void ClearArray()

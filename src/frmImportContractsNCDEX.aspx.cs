@@ -13,12 +13,12 @@ using System.IO;
 
 public partial class management_frmImportContractsNCDEX : System.Web.UI.Page
 {
-    private static string path;
-    private static string path1;
-    private static string FileName;
-    private static string s;
-    private static string time;
-    private static string cannotParse;
+    private string path;
+    private string path1;
+    private string FileName;
+    private string s;
+    private string time;
+    private string cannotParse;
     public String[] InputName = new String[20];
     public String[] InputType = new String[20];
     public String[] InputValue = new String[20];
@@ -36,9 +36,14 @@ public partial class management_frmImportContractsNCDEX : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string filepath = null;
         try
         {
-            if (NCDEXSelectFile.FileContent.Length != 0)
+            if (NCDEXSelectFile.FileContent.Length != 0 && Path.GetExtension(NCDEXSelectFile.FileName).ToLower() != ".csv")
+            {
+                Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Only .csv Files Allowed!');</script>");
+            }
+            else if (NCDEXSelectFile.FileContent.Length != 0)
             {
                 path = string.Empty;
                 path1 = string.Empty;
@@ -47,8 +52,8 @@ public partial class management_frmImportContractsNCDEX : System.Web.UI.Page
                 time = string.Empty;
                 cannotParse = string.Empty;
                 string fileByExtension = Path.GetFullPath(NCDEXSelectFile.PostedFile.FileName);
-                FileName = Path.GetFileName(NCDEXSelectFile.PostedFile.FileName);
-                string filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                FileName = Guid.NewGuid().ToString("N") + "_" + Path.GetFileName(NCDEXSelectFile.PostedFile.FileName);
+                filepath = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 NCDEXSelectFile.PostedFile.SaveAs(filepath);
                 FileInfo finfo = new FileInfo(filepath);
                 path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
@@ -74,23 +79,26 @@ public partial class management_frmImportContractsNCDEX : System.Web.UI.Page
 
                 SQLProcedures.SelectProcedureArr("SP_INSUP_NCDEXContractsCSV", InputName, InputType, InputValue);
                 Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully');</script>");
-
-                if (File.Exists(filepath))
-                {
-                    File.Delete(filepath);
-                }
-                if (File.Exists(path))
-                {
-                    File.Delete(path);
-                }
             }
             else
             {
                 Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
+            Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (File.Exists(filepath))
+            {
+                File.Delete(filepath);
+            }
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
         }
     }
     public void ClearArray()

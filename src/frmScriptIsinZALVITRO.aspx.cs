@@ -70,6 +70,7 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
 
   protected void BtnSave_Click(object sender, EventArgs e)
   {
+    string destFileName = null;
     try
     {
       if (!this.OFDSelectFile.HasFile)
@@ -81,12 +82,12 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
         string fileName = Path.GetFileName(((FileUpload) this.OFDSelectFile).PostedFile.FileName);
         // The setting is joined to the file name by plain concatenation, so it must end with a
         // path separator.
-        this.UploadPath = this.Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + fileName);
+        this.UploadPath = this.Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N") + "_" + fileName);
         this.OFDSelectFile.PostedFile.SaveAs(this.UploadPath);
         FileInfo FIXCSV = new FileInfo(this.UploadPath);
         // Path.Combine with no MapPath, so this setting must already be a physical path. The
         // procedure reads this copy.
-        string destFileName = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], fileName);
+        destFileName = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], Guid.NewGuid().ToString("N") + "_" + fileName);
         this.FFIXCSV = new FileInfo(this.UploadPath);
         // Overwrites an existing copy with the same name.
         System.IO.File.Copy(this.UploadPath, destFileName, true);
@@ -95,7 +96,7 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
           new ClsSQLCSV();
           DBEngine dbEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
           // Without a user id nothing is imported and the status is left unchanged, but both
-          // copies are still deleted below.
+          // copies are still deleted in the finally.
           if (((Page) this).Session["userid"] != null)
           {
             this.ClearArray();
@@ -135,12 +136,6 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
               this.importstatus.Text = "File:  " + HttpUtility.HtmlEncode(fileName) + "  Successfully Uploaded !";
             }
           }
-          // Cleanup happens only inside the valid-file branch. An exception thrown earlier skips
-          // it, so both copies stay on disk.
-          if (System.IO.File.Exists(this.UploadPath))
-            System.IO.File.Delete(this.UploadPath);
-          if (System.IO.File.Exists(destFileName))
-            System.IO.File.Delete(destFileName);
         }
       }
       else
@@ -152,6 +147,14 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
       // markup.
       this.importstatus.Text = HttpUtility.HtmlEncode(ex.Message.ToString()) + "<br>";
       this.importstatus.Text += "Error importing. Please try again";
+    }
+    finally
+    {
+      // Both copies go whether the import succeeded or threw.
+      if (System.IO.File.Exists(this.UploadPath))
+        System.IO.File.Delete(this.UploadPath);
+      if (System.IO.File.Exists(destFileName))
+        System.IO.File.Delete(destFileName);
     }
   }
 

@@ -31,14 +31,14 @@ public partial class frm_ACEContracts : System.Web.UI.Page
     string date;
     string isin;
     string settlementId;
-    static string path;
-    static string path1;
-    static string FileName;
-    static string s;
-    static string pathHolding;
-    static string pathRemat;
-    static string time;
-    static string cannotParse;
+    string path;
+    string path1;
+    string FileName;
+    string s;
+    string pathHolding;
+    string pathRemat;
+    string time;
+    string cannotParse;
     protected void Page_PreInit(object sender, EventArgs e)
     {
 
@@ -64,6 +64,7 @@ public partial class frm_ACEContracts : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string SaveLocation = null;
         try
         {
             //import ace contracts
@@ -77,10 +78,10 @@ public partial class frm_ACEContracts : System.Web.UI.Page
                 cannotParse = string.Empty;
                 TransctionDescription td = new TransctionDescription();
                 var fullPath = System.IO.Path.GetFullPath(ACESelectFile.PostedFile.FileName);
-                FileName = System.IO.Path.GetFileName(ACESelectFile.PostedFile.FileName);
+                FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(ACESelectFile.PostedFile.FileName);
 
 
-                string SaveLocation = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
+                SaveLocation = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N"));
                 ACESelectFile.PostedFile.SaveAs(SaveLocation);
 
                 System.IO.FileInfo objFile = new System.IO.FileInfo(SaveLocation);
@@ -122,15 +123,6 @@ public partial class frm_ACEContracts : System.Web.UI.Page
 
                 }
                 Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
-
-                if (System.IO.File.Exists(SaveLocation))
-                {
-                    System.IO.File.Delete(SaveLocation);
-                }
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
             }
             else
             {
@@ -139,7 +131,18 @@ public partial class frm_ACEContracts : System.Web.UI.Page
         }
         catch (Exception ex)
         {
-
+            Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(SaveLocation))
+            {
+                System.IO.File.Delete(SaveLocation);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
 

@@ -41,18 +41,24 @@ public partial class management_frm_INUXClosingRates : System.Web.UI.Page
     protected void BtnSave_Click(object sender, EventArgs e)
     {
         string DestFilePath = string.Empty;
+        string path = string.Empty;
         oGenericMethod = new GenericMethod();
         oGenericStoreProcedure = new GenericStoreProcedure();
         try
         {
             string extension = System.IO.Path.GetExtension(OFDSelectFile.FileName);
+            if (OFDSelectFile.HasFile && extension.ToLower() != ".csv")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript14", "<script language='javascript'>alert('Only .csv Files Allowed!');</script>");
+                return;
+            }
             string FilePath = System.IO.Path.GetFullPath(OFDSelectFile.PostedFile.FileName);
-            string FileName = System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
+            string FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(OFDSelectFile.PostedFile.FileName);
 
             DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
             OFDSelectFile.PostedFile.SaveAs(DestFilePath);
             System.IO.FileInfo securitytxt = new System.IO.FileInfo(DestFilePath);
-            string path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
+            path = System.IO.Path.Combine(System.Configuration.ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
             System.IO.FileInfo importFile = new System.IO.FileInfo(DestFilePath);
             string[] spParameters = new string[3];
             System.IO.File.Copy(DestFilePath, path, true);
@@ -72,7 +78,7 @@ public partial class management_frm_INUXClosingRates : System.Web.UI.Page
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~" + "GS_DEBUGSTATE") == 1)
                     {
                         string DateExt = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string LogFilepath = "../ExportFiles/ServerDebugging/Import_EDF_Trades" + DateExt + ".txt";
+                        string LogFilepath = "../ExportFiles/ServerDebugging/Import_INUXClosingRates" + DateExt + ".txt";
                         oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(spParameters, "Import_INUXClosingRates"), LogFilepath,false);
                     }
                     if (dsStoredProcedure.Tables.Count > 0)
@@ -90,20 +96,23 @@ public partial class management_frm_INUXClosingRates : System.Web.UI.Page
                         
                     }
                 }
-                if (System.IO.File.Exists(DestFilePath))
-                {
-                    System.IO.File.Delete(DestFilePath);
-                }
-
-                if (System.IO.File.Exists(path))
-                {
-                    System.IO.File.Delete(path);
-                }
-                
             }
         }
         catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript18", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(DestFilePath))
+            {
+                System.IO.File.Delete(DestFilePath);
+            }
+
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
     #endregion

@@ -26,11 +26,11 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
     private string FileName = string.Empty;
     private Converter.Converter oconverter = new Converter.Converter();
     private DBEngine oDBEngine = new DBEngine(string.Empty);
-    private static string path;
-    private static string path1;
-    private static string s;
-    private static String time;
-    private static String cannotParse;
+    private string path;
+    private string path1;
+    private string s;
+    private String time;
+    private String cannotParse;
     #endregion
 
     #region Protected Data Member
@@ -62,10 +62,14 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
     }
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string DestFilePath = "";
         try
         {
-            string DestFilePath = "";
-            if(cmbTrade.Value=="1")
+            if (MarketStatsSelectFile.FileContent.Length != 0 && System.IO.Path.GetExtension(MarketStatsSelectFile.FileName).ToLower() != ".csv")
+            {
+                this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Only .csv Files Allowed!');</script>");
+            }
+            else if(cmbTrade.Value=="1")
             {
                 if (MarketStatsSelectFile.FileContent.Length != 0)
                 {
@@ -78,7 +82,7 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     TransctionDescription td = new TransctionDescription();
 
                     FilePath =  System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                    FileName = System.IO.Path.GetFileName(FilePath);
+                    FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(FilePath);
                     DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
                     MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
@@ -103,14 +107,6 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     #endregion
 
                     SQLProcedures.SelectProcedureArr("[Import_BSECDXClosingRate]", InputName, InputType, InputValue);
-                    if (System.IO.File.Exists(DestFilePath))
-                    {
-                        System.IO.File.Delete(DestFilePath);
-                    }
-                    if (System.IO.File.Exists(path))
-                    {
-                        System.IO.File.Delete(path);
-                    }
                     
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                 }
@@ -132,7 +128,7 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     TransctionDescription td = new TransctionDescription();
 
                     FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                    FileName = System.IO.Path.GetFileName(FilePath);
+                    FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(FilePath);
                     DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
                     MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
@@ -157,14 +153,6 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     #endregion
 
                     SQLProcedures.SelectProcedureArr("[Import_BSECDXClosingRate2]", InputName, InputType, InputValue);
-                    if (System.IO.File.Exists(DestFilePath))
-                    {
-                        System.IO.File.Delete(DestFilePath);
-                    }
-                    if (System.IO.File.Exists(path))
-                    {
-                        System.IO.File.Delete(path);
-                    }
 
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                 }
@@ -186,7 +174,7 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     TransctionDescription td = new TransctionDescription();
 
                     FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                    FileName = System.IO.Path.GetFileName(FilePath);
+                    FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(FilePath);
                     DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
                     MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
@@ -211,14 +199,6 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     #endregion
 
                     SQLProcedures.SelectProcedureArr("[Import_BSECDXClosingRate3]", InputName, InputType, InputValue);
-                    if (System.IO.File.Exists(DestFilePath))
-                    {
-                        System.IO.File.Delete(DestFilePath);
-                    }
-                    if (System.IO.File.Exists(path))
-                    {
-                        System.IO.File.Delete(path);
-                    }
 
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                 }
@@ -240,7 +220,7 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     TransctionDescription td = new TransctionDescription();
 
                     FilePath = System.IO.Path.GetFullPath(MarketStatsSelectFile.PostedFile.FileName);
-                    FileName = System.IO.Path.GetFileName(FilePath);
+                    FileName = Guid.NewGuid().ToString("N") + "_" + System.IO.Path.GetFileName(FilePath);
                     DestFilePath = Server.MapPath(System.Configuration.ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
 
                     MarketStatsSelectFile.PostedFile.SaveAs(DestFilePath);
@@ -265,14 +245,6 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
                     #endregion
 
                     SQLProcedures.SelectProcedureArr("[Import_BSEINDEXCLOSE]", InputName, InputType, InputValue);
-                    if (System.IO.File.Exists(DestFilePath))
-                    {
-                        System.IO.File.Delete(DestFilePath);
-                    }
-                    if (System.IO.File.Exists(path))
-                    {
-                        System.IO.File.Delete(path);
-                    }
 
                     this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
                 }
@@ -284,6 +256,18 @@ public partial class management_frm_MCXClosingRates : System.Web.UI.Page
         }
         catch (Exception ex)
         {
+            this.Page.ClientScript.RegisterStartupScript(this.GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (System.IO.File.Exists(DestFilePath))
+            {
+                System.IO.File.Delete(DestFilePath);
+            }
+            if (System.IO.File.Exists(path))
+            {
+                System.IO.File.Delete(path);
+            }
         }
     }
     public void ClearArray()

@@ -25,9 +25,9 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
     private string date;
     private string isin;
     private string settlementId;
-    static string path, path1;
-    static string FileName, s = string.Empty, pathHolding, pathRemat;
-    static string time, cannotParse = string.Empty;
+    string path, path1;
+    string FileName, s = string.Empty, pathHolding, pathRemat;
+    string time, cannotParse = string.Empty;
 
     protected void Page_PreInit(object sender, EventArgs e)
     {
@@ -49,6 +49,7 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
+        string f = null;
         try
         {
             if (IINXSelectFile.FileContent.Length != 0)
@@ -66,7 +67,7 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
 
                 FileName = Guid.NewGuid().ToString("N") + ".csv";
 
-                string f = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                f = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
                 IINXSelectFile.PostedFile.SaveAs(f);
                 FileInfo p = new FileInfo(f);
 
@@ -95,23 +96,26 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
                 SQLProcedures.SelectProcedureArr("Import_IINXContractCSV", InputName, InputType, InputValue);
 
                 Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Import Successfully!');</script>");
-                if (File.Exists(f))
-                {
-                    File.Delete(f);
-                }
-                if (File.Exists(path))
-                {
-                    File.Delete(path);
-                }
             }
             else
             {
                 Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('Selected File Cannot Be Blank!');</script>");
             }
         }
-        catch (Exception)
+        catch (Exception ex)
         {
-            return;
+            Page.ClientScript.RegisterStartupScript(GetType(), "PageScript", "<script language='javascript'>alert('" + HttpUtility.JavaScriptStringEncode(ex.Message) + "\\nError importing. Please try again');</script>");
+        }
+        finally
+        {
+            if (File.Exists(f))
+            {
+                File.Delete(f);
+            }
+            if (File.Exists(path))
+            {
+                File.Delete(path);
+            }
         }
     }
     public void ClearArray()

@@ -22,8 +22,9 @@ public class ContractImportTests
     static Page Post(Browser b, string field, string name, string content, Dictionary<string, string> fields = null) =>
         b.Post(fields, button: "BtnSave", files: content == null ? null : new() { [field] = (name, Encoding.UTF8.GetBytes(content)) });
 
-    static void CopiesGone(string name) =>
-        Assert.False(File.Exists("/var/tmp/backoffice-imports/" + name) || File.Exists(Path.Combine(Root, "ImportFiles", name)));
+    // No copy of the upload (saved under its own name or a prefixed one) is left in either folder.
+    static void CopiesGone(string name) => Assert.Empty(Directory.GetFiles("/var/tmp/backoffice-imports", "*" + name)
+        .Concat(Directory.GetFiles(Path.Combine(Root, "ImportFiles"), "*" + name)));
 
     static string Lots(string table, string symbol, string more = "") => (string)Db.Scalar("select string_agg(concat_ws(' ', Contract_Symbol, "
         + "Contract_LotSize::float8" + more + "), ', ' order by Contract_ExpiryDate) from " + table + " where Contract_Symbol like $1", symbol + "%");
@@ -99,6 +100,29 @@ public class ContractImportTests
         Assert.Contains("alert('Import Successfully!')", page.Body);
         Assert.Equal(row, Db.Scalar("select concat_ws(' ', ClosingRate_Exchange, ClosingRate_ExpiryDate, ClosingRate_Strike::float8, "
             + "ClosingRate_OptionType, ClosingRate_Rate::float8) from Trans_ClosingRates where ClosingRate_Symbol = $1 and ClosingRate_Date = '2026-12-17'", s));
+        CopiesGone(name);
+    }
+
+    [Fact]
+    public void ContractFileThatIsNotCsvIsRefused()
+    {
+        using var b = new Browser();
+        string s = Id();
+        var page = Import(b, "frmImportContractsNCDEX", "NCDEXSelectFile", s + ".txt", Head + $"{s},FUTCOM,2027-01-20,10,1\n");
+        Assert.Contains("alert('Only .csv Files Allowed!')", page.Body);
+        Assert.Null(Lots("Master_NCDEXContracts", s));
+    }
+
+    [Theory]
+    [InlineData("frmImportContractsNCDEX", "NCDEXSelectFile", Head + "{0},FUTCOM,20/01/2027,10,1\n")]
+    [InlineData("frame_MCXSX", "MarketStatsSelectFile", "Date,Symbol,VaRMargin,ExtremeLossMargin\n2026-12-17,{0},3.5%,1\n")]
+    public void FileThatFailsToImportIsReportedAndItsCopiesRemoved(string page, string field, string content)
+    {
+        using var b = new Browser();
+        string s = Id(), name = s + ".csv";
+        var answer = Import(b, page, field, name, string.Format(content, s));
+        Assert.Contains("\\nError importing. Please try again')", answer.Body);
+        Assert.DoesNotContain("Successfully", answer.Body);
         CopiesGone(name);
     }
 
