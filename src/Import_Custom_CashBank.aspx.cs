@@ -48,7 +48,7 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
         }
         set
         {
-            ViewState["dtExport"] = (object)value;
+            ViewState["dtExport"] = value;
         }
     }
 
@@ -64,7 +64,7 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
         }
         set
         {
-            ViewState["ImportFileName"] = (object)value;
+            ViewState["ImportFileName"] = value;
         }
     }
   
@@ -77,23 +77,22 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
     private void ExportToExcel_Generic(DataTable Dt)
     {
         oGenericExcelExport = new GenericExcelExport();
-        string str2 = string.Empty;
+        string resultKind = string.Empty;
         string[] HeaderCaption = new string[2];
         string DemoWebPhysicalPath = string.Empty;
         if (ComboReImpOrDel.Value.ToString().Trim() == "G")
-            str2 = "Generated";
+            resultKind = "Generated";
         if (ComboReImpOrDel.Value.ToString().Trim() == "D")
-            str2 = "Deleted";
-        string str3 = str2 + " Imported Custom CashBank";
-        string str4 = oDBEngine.GetDate(113).ToString();
-        string str5 = str4.Replace(":", "");
-        string str6 = str5.Replace(" ", "");
+            resultKind = "Deleted";
+        string title = resultKind + " Imported Custom CashBank";
+        string reportDateTime = oDBEngine.GetDate(113).ToString();
+        string fileDateTime = reportDateTime.Replace(":", "").Replace(" ", "");
         // No workbook is written for an empty table.
         if (Dt.Rows.Count <= 0)
             return;
-        HeaderCaption[0] = "Report Date Time:" + str4;
-        HeaderCaption[1] = str3;
-        string fileName = ImportFileName + "_Result_" + str2 + "_" + str6;
+        HeaderCaption[0] = "Report Date Time:" + reportDateTime;
+        HeaderCaption[1] = title;
+        string fileName = ImportFileName + "_Result_" + resultKind + "_" + fileDateTime;
         DemoWebPhysicalPath = "~/Documents/";
         // These three arrays run in parallel, one entry per column of Dt. They must stay aligned
         // with the seven columns the procedure returns.
@@ -127,7 +126,7 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
           "15",
           "32"
         };
-        oGenericExcelExport.ExportToExcel(strHeaderDataType, strHeaderDataLength, strHeaderSize, Dt, Server.MapPath(DemoWebPhysicalPath), "2007", fileName, HeaderCaption, (string[])null);
+        oGenericExcelExport.ExportToExcel(strHeaderDataType, strHeaderDataLength, strHeaderSize, Dt, Server.MapPath(DemoWebPhysicalPath), "2007", fileName, HeaderCaption, null);
     }
 
     /// <summary>
@@ -144,7 +143,7 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
-        string str = string.Empty;
+        string savedPath = string.Empty;
         try
         {
             // An empty upload returns silently and leaves the status label unchanged.
@@ -155,9 +154,9 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
             ImportFileName =
             Path.GetFileNameWithoutExtension(FileControle.PostedFile.FileName);
 
-            // The file is saved without its extension. str is set here so that the finally block
+            // The file is saved without its extension. savedPath is set here so that the finally block
             // can delete exactly this file.
-            string path = str = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], Guid.NewGuid().ToString("N") + "_" + ImportFileName);
+            string path = savedPath = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], Guid.NewGuid().ToString("N") + "_" + ImportFileName);
             FileControle.SaveAs(path);
 
             // Each entry packs name, type, length, value and direction separated by '|'. Currency
@@ -165,12 +164,12 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
             // which lands in the catch below.
             string[] ParaValue = new string[6]
             {
-                "FilePath|" + (object) GenericStoreProcedure.ParamDBType.Varchar + "|255|" + path + "|" + (object) GenericStoreProcedure.ParamType.In,
-                "SegmentId|" + (object) GenericStoreProcedure.ParamDBType.Int + "|0|" + HttpContext.Current.Session["UserSegID"].ToString() + "|" + (object) GenericStoreProcedure.ParamType.In,
-                "COMPANY_ID|" + (object) GenericStoreProcedure.ParamDBType.Varchar + "|255|" + HttpContext.Current.Session["LastCompany"].ToString().Trim() + "|" + (object) GenericStoreProcedure.ParamType.In,
-                "CreateUser|" + (object) GenericStoreProcedure.ParamDBType.Int + "|0|" + HttpContext.Current.Session["UserID"].ToString() + "|" + (object) GenericStoreProcedure.ParamType.In,
-                "Currency|" + (object) GenericStoreProcedure.ParamDBType.Int + "|0|" + HttpContext.Current.Session["ActiveCurrency"].ToString().Split('~')[0] + "|" + (object) GenericStoreProcedure.ParamType.In,
-                "GenType|" + (object) GenericStoreProcedure.ParamDBType.Varchar + "|1|" + ((object) (ComboReImpOrDel.Value)).ToString() + "|" + (object) GenericStoreProcedure.ParamType.In
+                "FilePath|" + GenericStoreProcedure.ParamDBType.Varchar + "|255|" + path + "|" + GenericStoreProcedure.ParamType.In,
+                "SegmentId|" + GenericStoreProcedure.ParamDBType.Int + "|0|" + HttpContext.Current.Session["UserSegID"].ToString() + "|" + GenericStoreProcedure.ParamType.In,
+                "COMPANY_ID|" + GenericStoreProcedure.ParamDBType.Varchar + "|255|" + HttpContext.Current.Session["LastCompany"].ToString().Trim() + "|" + GenericStoreProcedure.ParamType.In,
+                "CreateUser|" + GenericStoreProcedure.ParamDBType.Int + "|0|" + HttpContext.Current.Session["UserID"].ToString() + "|" + GenericStoreProcedure.ParamType.In,
+                "Currency|" + GenericStoreProcedure.ParamDBType.Int + "|0|" + HttpContext.Current.Session["ActiveCurrency"].ToString().Split('~')[0] + "|" + GenericStoreProcedure.ParamType.In,
+                "GenType|" + GenericStoreProcedure.ParamDBType.Varchar + "|1|" + ComboReImpOrDel.Value.ToString() + "|" + GenericStoreProcedure.ParamType.In
             };
             oGenericStoreProcedure = new GenericStoreProcedure();
             oGenericMethod = new GenericMethod();
@@ -190,7 +189,7 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
                 }
                 dtExport = dataSet.Tables[1];
                 // Calls the client function FnShowlnk after the partial postback completes.
-                ScriptManager.RegisterStartupScript((Page)this, this.GetType(), "FnShowlnk", "FnShowlnk();", true);
+                ScriptManager.RegisterStartupScript(this, this.GetType(), "FnShowlnk", "FnShowlnk();", true);
             }
             else
             {
@@ -209,9 +208,9 @@ public partial class management_Import_Custom_CashBank : System.Web.UI.Page, IRe
         finally
         {
             // Deletes the saved upload whether the import succeeded or threw. When the failure
-            // came before the path was built, str is still empty and nothing is deleted.
-            if (!string.IsNullOrEmpty(str))
-                File.Delete(str);
+            // came before the path was built, savedPath is still empty and nothing is deleted.
+            if (!string.IsNullOrEmpty(savedPath))
+                File.Delete(savedPath);
         }
     }
     protected void btnhide_Click(object sender, EventArgs e)

@@ -65,7 +65,7 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
     // The height script is registered only on the first load, not on postbacks.
     if (this.IsPostBack)
       return;
-    ScriptManager.RegisterStartupScript((Page) this, this.GetType(), "JSct", "height();", true);
+    ScriptManager.RegisterStartupScript(this, this.GetType(), "JSct", "height();", true);
   }
 
   protected void BtnSave_Click(object sender, EventArgs e)
@@ -78,8 +78,8 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
       // Only the extension is checked, case-insensitively. The file content is not inspected.
       if (Path.GetExtension(this.OFDSelectFile.FileName).ToLower() == ".txt")
       {
-        Path.GetFullPath(((FileUpload) this.OFDSelectFile).PostedFile.FileName);
-        string fileName = Path.GetFileName(((FileUpload) this.OFDSelectFile).PostedFile.FileName);
+        Path.GetFullPath(this.OFDSelectFile.PostedFile.FileName);
+        string fileName = Path.GetFileName(this.OFDSelectFile.PostedFile.FileName);
         // The setting is joined to the file name by plain concatenation, so it must end with a
         // path separator.
         this.UploadPath = this.Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + Guid.NewGuid().ToString("N") + "_" + fileName);
@@ -97,10 +97,10 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
           DBEngine dbEngine = new DBEngine(ConfigurationSettings.AppSettings["DBConnectionDefault"]);
           // Without a user id nothing is imported and the status is left unchanged, but both
           // copies are still deleted in the finally.
-          if (((Page) this).Session["userid"] != null)
+          if (this.Session["userid"] != null)
           {
             this.ClearArray();
-            ((Page) this).Session["userlastsegment"].ToString();
+            this.Session["userlastsegment"].ToString();
             this.InputName[0] = "Module";
             this.InputName[1] = "ModifyUser";
             this.InputName[2] = "ExcSegmt";
@@ -111,18 +111,18 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
             this.InputType[2] = "I";
             this.InputType[3] = "V";
             this.InputValue[0] = "InsertTradeDataZALVITRO";
-            this.InputValue[1] = ((Page) this).Session["userid"].ToString();
+            this.InputValue[1] = this.Session["userid"].ToString();
             this.InputValue[2] = HttpContext.Current.Session["ExchangeSegmentID"].ToString();
             this.InputValue[3] = destFileName.ToString().Trim();
-            DataTable dataTable1 = SQLProcedures.SelectProcedureArr("[IMPORT_BSECRIP]", this.InputName, this.InputType, this.InputValue);
-            if (!this.oGM.isObjNull("DT", (object) dataTable1, 1))
+            DataTable result = SQLProcedures.SelectProcedureArr("[IMPORT_BSECRIP]", this.InputName, this.InputType, this.InputValue);
+            if (!this.oGM.isObjNull("DT", result, 1))
             {
               // A case-sensitive match. Columns 1 and 2 of that row hold the earlier importer and
               // the import date.
-              if (dataTable1.Rows[0][0].ToString().Contains("Old"))
+              if (result.Rows[0][0].ToString().Contains("Old"))
               {
                 this.importstatus.ForeColor = System.Drawing.Color.Red;
-                this.importstatus.Text = "Can Not Import Old File.\nLatest File Data already in Database.\nImport By : " + HttpUtility.HtmlEncode(dataTable1.Rows[0][1].ToString()) + "\nOn Date :" + HttpUtility.HtmlEncode(dataTable1.Rows[0][2].ToString());
+                this.importstatus.Text = "Can Not Import Old File.\nLatest File Data already in Database.\nImport By : " + HttpUtility.HtmlEncode(result.Rows[0][1].ToString()) + "\nOn Date :" + HttpUtility.HtmlEncode(result.Rows[0][2].ToString());
               }
               else
               {
@@ -175,8 +175,8 @@ public partial class management_frmScriptIsinZALVITRO : Page, IRequiresSessionSt
   /// </summary>
   public void ClearArray()
   {
-    Array.Clear((Array) this.InputName, 0, this.InputName.Length - 1);
-    Array.Clear((Array) this.InputType, 0, this.InputType.Length - 1);
-    Array.Clear((Array) this.InputValue, 0, this.InputValue.Length - 1);
+    Array.Clear(this.InputName, 0, this.InputName.Length - 1);
+    Array.Clear(this.InputType, 0, this.InputType.Length - 1);
+    Array.Clear(this.InputValue, 0, this.InputValue.Length - 1);
   }
 }
