@@ -109,8 +109,7 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
                             InputValue[5] = "D";
                     }
                     InputValue[6] = HttpContext.Current.Session["LastFinYear"].ToString();
-                    DataSet dsImp = null;
-                    dsImp = SQLProcedures.SelectProcedureArrDS("[Import_FCStoneMargin]", InputName, InputType, InputValue);
+                    DataSet dsImp = SQLProcedures.SelectProcedureArrDS("[Import_FCStoneMargin]", InputName, InputType, InputValue);
                    
                     if (dsImp.Tables.Count > 0)
                     {
@@ -131,7 +130,6 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
                         {
                             if (dsImp.Tables[0].Rows.Count > 0)
                             {
-                                DataTable dtReport = dsImp.Tables[0];
                                 ExportToExcel_Generic(dsImp.Tables[0], "2007");
                             }
                             else
@@ -180,13 +178,13 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
         
         GenericExcelExport oGenericExcelExport = new GenericExcelExport();
         string sFilePath = "";
-        string[] strHead;
-        string[] WidthHead;
-        string[] TypeHead;
+        string[] strHeaderDataType;
+        string[] strHeaderDataLength;
+        string[] strHeaderSize;
 
-        strHead = new string[] { "V", "V", "N", "N", "N", "N", "N", "N", "N", "N" ,"N","N"};
-        WidthHead = new string[] { "20", "10", "18,4", "18,4", "18,4", "18,4", "18,4", "18,4", "18,4", "18,4","18,4","18,4"};
-        TypeHead = new string[] { "15", "15", "18", "15","15", "15", "18", "15", "20", "20","15","15" };
+        strHeaderDataType = new string[] { "V", "V", "N", "N", "N", "N", "N", "N", "N", "N" ,"N","N"};
+        strHeaderDataLength = new string[] { "20", "10", "18,4", "18,4", "18,4", "18,4", "18,4", "18,4", "18,4", "18,4","18,4","18,4"};
+        strHeaderSize = new string[] { "15", "15", "18", "15","15", "15", "18", "15", "20", "20","15","15" };
        
         DataTable dtCompName = objDB.GetDataTable("tbl_master_company", "cmp_Name", " cmp_internalId='" + HttpContext.Current.Session["LastCompany"].ToString() + "'");
         String currentDateTime = objDB.GetDate(113).ToString();
@@ -196,6 +194,6 @@ public partial class Import_FCStoneMargin : System.Web.UI.Page
         String[] TitleMain = { currentDateTime, dtCompName.Rows[0][0].ToString() + " - " + HttpContext.Current.Session["Segmentname"].ToString(), "Cash Balance" };
         string FileHeader = "ImportFCStoneMargin_" + currDate;
         sFilePath = "~/Documents/";
-        oGenericExcelExport.ExportToExcel(strHead, WidthHead, TypeHead, Dt, Server.MapPath(sFilePath), ExcelVersion, FileHeader, TitleMain, null);
+        oGenericExcelExport.ExportToExcel(strHeaderDataType, strHeaderDataLength, strHeaderSize, Dt, Server.MapPath(sFilePath), ExcelVersion, FileHeader, TitleMain, null);
     }
 }
