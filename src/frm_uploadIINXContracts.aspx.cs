@@ -49,7 +49,7 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
 
     protected void BtnSave_Click(object sender, EventArgs e)
     {
-        string f = null;
+        string SaveLocation = null;
         try
         {
             if (IINXSelectFile.FileContent.Length != 0)
@@ -67,15 +67,15 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
 
                 FileName = Guid.NewGuid().ToString("N") + ".csv";
 
-                f = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
-                IINXSelectFile.PostedFile.SaveAs(f);
-                FileInfo p = new FileInfo(f);
+                SaveLocation = Server.MapPath(ConfigurationManager.AppSettings["SaveCSV"].ToString() + FileName);
+                IINXSelectFile.PostedFile.SaveAs(SaveLocation);
+                FileInfo p = new FileInfo(SaveLocation);
 
                 path = Path.Combine(ConfigurationManager.AppSettings["SaveCSVsql"], FileName);
 
-                FIICXCSV = new FileInfo(f);
+                FIICXCSV = new FileInfo(SaveLocation);
 
-                File.Copy(f, path, true);
+                File.Copy(SaveLocation, path, true);
 
                 ClearArray();
 
@@ -108,9 +108,9 @@ public partial class management_frm_IINXContracts : System.Web.UI.Page
         }
         finally
         {
-            if (File.Exists(f))
+            if (File.Exists(SaveLocation))
             {
-                File.Delete(f);
+                File.Delete(SaveLocation);
             }
             if (File.Exists(path))
             {

@@ -77,10 +77,10 @@ public partial class management_Import_NSDLMarginPledge : System.Web.UI.Page
 
                     if (oGenericMethod.CallGeneric_ScalerFunction_Int("GetGlobalSettingsValue", Session["UserSegID"].ToString() + "~GS_DEBUGSTATE") == 1)
                     {
-                        string ur = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
-                        string path1 = "../ExportFiles/ServerDebugging/Import_EDF_Trades" + ur + ".txt";
+                        string DateExt = oDBEngine.GetDate().ToString("yyyyMMddHHmmss");
+                        string LogFilepath = "../ExportFiles/ServerDebugging/Import_EDF_Trades" + DateExt + ".txt";
 
-                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strValues, "Import_NSDLMarginPledgeInstructions"), path1, false);
+                        oGenericMethod.WriteFile(oGenericStoreProcedure.PrepareExecuteSpContent(strValues, "Import_NSDLMarginPledgeInstructions"), LogFilepath, false);
                     }
 
                     if (ds.Tables.Count > 0)
