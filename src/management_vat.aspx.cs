@@ -16,7 +16,7 @@ using DevExpress.Web.ASPxEditors;
 public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbackEventHandler
 {
     int ID;
-    string data, ar2, ar1, e1;
+    string data, ar2, ar1, lastSegment;
     string[,] r1;
     string createdate,createuser,lastmodifyuser,modifydate,group,segment,reacc,unreacc,ledgertype, acc, unacc;
     Decimal edurate, highedurate, taxrate,swachhbharat, kisanbharat;
@@ -32,7 +32,7 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
     {
         AccessDataSourceaccount.SelectCommand = "SELECT MainAccount_Name,MainAccount_AccountCode FROM [Master_MainAccount]";
         ddlunracc.DataBind();
-        e1 = Session["userlastsegment"].ToString();
+        lastSegment = Session["userlastsegment"].ToString();
         if (!IsPostBack)
         {
             this.ShowForm();
@@ -49,7 +49,7 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
             }
         }
         string cstext1;
-        cstext1 = "<script language='javascript'>Valueseg('" + e1 + "');</script>";
+        cstext1 = "<script language='javascript'>Valueseg('" + lastSegment + "');</script>";
         ClientScript.RegisterStartupScript(this.GetType(), "JScript", cstext1);
 
 

@@ -24,7 +24,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
 
     string ar2;
     string ar1;
-    string e1;
+    string lastSegment;
     string[,] r1;
     string createdate;
     string createuser;
@@ -46,7 +46,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
 
         ddlunracc.DataBind();
 
-        e1 = Session["userlastsegment"].ToString();
+        lastSegment = Session["userlastsegment"].ToString();
         if (!IsPostBack)
         {
             ShowForm();
@@ -68,7 +68,7 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
 
         string script = "";
         script = "<script language='javascript'>Valueseg" +
-               "('" + e1 + "');</script>";
+               "('" + lastSegment + "');</script>";
 
         ClientScript.RegisterStartupScript(this.GetType(), "JScript", script);
         String cbReference = Page.ClientScript.GetCallbackEventReference(this, "arg", "ReceiveServerData", "context");
