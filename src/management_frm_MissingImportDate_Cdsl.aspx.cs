@@ -4,12 +4,8 @@ using System.Data;
 using System.Data.SqlClient;
 using System.Web;
 using System.Web.UI;
-using System.Configuration;
-using System.Data;
-using System.Web.UI;
 using System.Web.UI.WebControls;
 using System.Web.UI.WebControls.WebParts;
-using System.Data.SqlClient;
 using System.Web.UI.HtmlControls;
 using DevExpress.Web.ASPxEditors;
 using DevExpress.Web.ASPxGridView;
@@ -28,9 +24,7 @@ public partial class management_frm_MissingImportDate_Cdsl : System.Web.UI.Page
             tabdata.Visible = false;
             DateTime dt;
             dt = System.DateTime.Today;
-            DateTime firstDate;
-            firstDate = new DateTime(dt.Year, dt.Month, 1);
-            dtexec.Value = firstDate;
+            dtexec.Value = new DateTime(dt.Year, dt.Month, 1);
             dtexecTo.Value = dt;
         }
         ClientScript.RegisterStartupScript(this.GetType(), "HeightCalling", "<script language='Javascript'>height();</script>");
