@@ -101,11 +101,11 @@ public partial class management_HRrecruitmentagent_BankDetails : System.Web.UI.P
 
         string[,] objName = objEngine.GetFieldValue("tbl_master_contactFinance", "cfc_cntId", " cfc_cntId='" + ID + "'", 1);
 
-        string companyName = objName[0, 0];
+        string financeContactId = objName[0, 0];
 
         //Update
 
-        if (companyName == (ID))
+        if (financeContactId == (ID))
         {
             string addPara;
             addPara = "cfc_grossAnnualSalary='" + SqlEscape(txtgrossannualsalary.Text) + "',cfc_annualTrunover='" + SqlEscape(txtannualTrunover.Text) + "'," +
