@@ -133,8 +133,7 @@ public partial class management_vat : System.Web.UI.Page, System.Web.UI.ICallbac
             }
             ddlsegment.ClientEnabled = false;
             ddlcmpname.Value = r[0, 0];
-            string s2 = r[0, 1].ToString().Trim();
-            ddlsegment.Value = s2.Trim();
+            ddlsegment.Value = r[0, 1].ToString().Trim();
             ddlcmpname.ClientEnabled = false;
             
             ddlrmainacc.Value = r[0, 7];//main account

@@ -114,9 +114,7 @@ public partial class management_subbrkgsetup1 : System.Web.UI.Page, System.Web.U
             BrokerageMainGrid.DataBind();
         }
         hd1.Value = "1";
-        String csname14 = "CallGroup();";
-        Type cstype14 = this.GetType();
-        Page.ClientScript.RegisterStartupScript(cstype14, "JScript", csname14, true);
+        Page.ClientScript.RegisterStartupScript(this.GetType(), "JScript", "CallGroup();", true);
 
     }
     protected void BrokerageMainGrid_RowDeleting(object sender, DevExpress.Web.Data.ASPxDataDeletingEventArgs e)

@@ -192,8 +192,6 @@ public partial class management_tax : System.Web.UI.Page, System.Web.UI.ICallbac
 
             ddlsegment.ClientEnabled = false;
             ddlcmpname.Value = (Ds[0, 0]);
-            string aa = Ds[0, 1].ToString().Trim();
-            
             ddlsegment.Value = Ds[0, 1].Trim();
             ddlcmpname.ClientEnabled = false;
             ddlrmainacc.Value = (Ds[0, 7]);
